@@ -107,7 +107,7 @@ public enum ItemStage
 public enum ItemCategory
 {
     //地块有效时，既是一类Item，Plant和Animal没有交集
-    Null, Plant, Animal
+    Null, Plant, Animal, Fertilizer
 }
 
 public enum GameState

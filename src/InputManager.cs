@@ -33,7 +33,7 @@ public class InputManager : MonoBehaviour
 
     TileSimple lastTile;
 
-    public PopUpWindow popUpWindow;
+    public PopUpWindows popUpWindow;
 
     public static Vector3 IMPOSSIBLE_POS { get { return new Vector3(1000, 1000, 0); } }
 
@@ -314,7 +314,7 @@ public class InputManager : MonoBehaviour
             // While the finger stays on the same tile without a new press, the frame is skipped so
             // the preview is not rebuilt and the action does not repeat on that tile.
             if (lastTile && lastTile == tileSimple && !(Input.GetMouseButtonDown(0))) return;
-            RestoreSelectedTile.initTileSimple();
+            RestoreSelectedTile.initTileSimple(tileSimple);
             if (lastTile)
             {
                 // The previous tile may still show a preview graphic from the shovel case, so its

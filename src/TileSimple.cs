@@ -105,7 +105,7 @@ public class TileSimple : MonoBehaviour
     public void initGraphics( bool init=true)
     {
         GraphicChange(type, init);
-        if (type == OldTileType.Ground || type==OldTileType.soil || type == OldTileType.Pool)
+        if (type == OldTileType.Ground || type==OldTileType.Stone || type == OldTileType.Pool)
         {
             ResetProgressBarVisible(false);
         }
@@ -175,7 +175,7 @@ public class TileSimple : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the stone only on soil, and hides it on every other type.
+    /// Shows the stone only on a Stone tile, and hides it on every other type.
     /// </summary>
     public void GraphicChange(OldTileType type, bool isInit = false)
     {
@@ -198,7 +198,7 @@ public class TileSimple : MonoBehaviour
 
                 srFrontLeftSide.color = cInitTileLeftSide;
                 srFrontRightSide.color = cInitTileRightSide;
-                if (type == OldTileType.soil)
+                if (type == OldTileType.Stone)
                 {
                     stoneNode.SetActive(true);
                 }
@@ -290,7 +290,7 @@ public class TileSimple : MonoBehaviour
 
                     SoundManager.Instance.PlayOneShot(SoundManager.Instance.ac_newpool);
                 }
-                else if (type == OldTileType.soil)
+                else if (type == OldTileType.Stone)
                 {
                     type = OldTileType.Ground;
                     SoundManager.Instance.PlayOneShot(SoundManager.Instance.ac_digging_done_rock);
@@ -710,7 +710,7 @@ public class TileSimple : MonoBehaviour
     /// </summary>
     void SetColorOnFertilized()
     {
-        if (type == OldTileType.wheat || type == OldTileType.Ground || type == OldTileType.pig || type == OldTileType.soil)
+        if (type == OldTileType.wheat || type == OldTileType.Ground || type == OldTileType.pig || type == OldTileType.Stone)
         {
             Color c = tileSprite.color;
             if (fertilizerOfSoil <= 1)
@@ -785,7 +785,7 @@ public class TileSimple : MonoBehaviour
         }
         // Empty tiles become ready. Planted ones go back to stocking, which also lifts a
         // needManure wheat out of its starving path.
-        if (type == OldTileType.soil || type == OldTileType.Ground|| type == OldTileType.Pool)
+        if (type == OldTileType.Stone || type == OldTileType.Ground|| type == OldTileType.Pool)
         {
             state = OldTileState.ready;
         }
@@ -1138,7 +1138,7 @@ public class TileSimple : MonoBehaviour
 		}
 		// Soil, Pool, or ground next to water start a timed dig. Any other tile has its crop or
 		// animal removed at once.
-		if (type == OldTileType.soil || type == OldTileType.Pool || 
+		if (type == OldTileType.Stone || type == OldTileType.Pool || 
 			(type == OldTileType.Ground && tileGenerator.IsWaterExpand(row, col).Count > 0))
         {
             state = OldTileState.digging;
