@@ -112,12 +112,16 @@ namespace Host
         /// <summary>A hierarchy path (a/b/c, matched at its end) or a unique name; active objects first.</summary>
         public static GameObject Find(string path)
         {
+            // NAME#N picks the Nth of several objects of that name, in tree order.
+            int nth = 0, hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
             var parts = path.Split('/');
             var all = new List<GameObject>();
             foreach (var root in Engine.Roots) Collect(root.transform, all);
             var found = all.Where(g => Matches(g.transform, parts)).ToList();
             // A button may also be named by its label, as a player reads it.
             if (found.Count == 0) found = all.Where(g => g.GetComponent<Selectable>() != null && Label(g) == path).ToList();
+            if (nth > 0) found = found.Skip(nth - 1).Take(1).ToList();
             if (found.Count > 1 && found.Any(g => g.activeInHierarchy)) found = found.Where(g => g.activeInHierarchy).ToList();
             if (found.Count == 0) throw new ArgumentException("no object " + path);
             if (found.Count > 1) throw new ArgumentException("more than one object " + path);
@@ -203,18 +207,20 @@ namespace Host
         static string Show(IEnumerable<Transform> roots)
         {
             var sb = new StringBuilder();
-            foreach (var t in roots) Show(t, 0, sb);
+            foreach (var t in roots) Show(t, 0, sb, true);
             return sb.ToString();
         }
 
-        static void Show(Transform t, int depth, StringBuilder sb)
+        static void Show(Transform t, int depth, StringBuilder sb, bool root = false)
         {
             var go = t.gameObject;
             sb.Append(' ', depth * 2).Append(go.name);
             if (!go.activeSelf) sb.Append(" (inactive)");
             foreach (var c in go.GetComponents<Component>()) Describe(c, sb);
             sb.Append('\n');
-            foreach (Transform child in t) Show(child, depth + 1, sb);
+            // An inactive object's inside is shown only when it is asked for by name.
+            if (go.activeSelf || root)
+                foreach (Transform child in t) Show(child, depth + 1, sb);
         }
 
         static string Colour(Color c) => c == Color.white ? "" : $" color=({c.r:0.##},{c.g:0.##},{c.b:0.##},{c.a:0.##})";

@@ -112,9 +112,12 @@ public class ProductSlotController : MonoBehaviour
             img.color = Color.white;
             img.SetNativeSize();
             go.GetComponent<RectTransform>().DOScale(1.2f * Vector3.one, 0.1f).SetDelay(i * 0.1f).SetEase(Ease.Linear).OnComplete(() => go.GetComponent<RectTransform>().DOScale(Vector3.one, 0.2f).SetEase(Ease.OutBack));
-            // Each icon destroys itself when its move ends, so none are left on the canvas.
+            // Each icon destroys itself when its move ends, so none are left on the canvas. The
+            // last icon flown to a client announces its arrival, as the side slots do.
+            bool isLast = isReverse && i == Mathf.Abs(_adjustNum) - 1;
             go.GetComponent<RectTransform>().DOMove(toPos, 0.5f).SetDelay(i * 0.1f).OnComplete(() => {
                 Destroy(go);
+                if (isLast) SideSlotController.FlyToAnimationFinishedAt(flyFromPos);
             });
         }
     }

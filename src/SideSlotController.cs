@@ -60,6 +60,11 @@ public class SideSlotController : MonoBehaviour, IPointerDownHandler, IPointerEn
     public delegate void FlyToAnimationFinished(Vector3 flyToPosition);
     public static event FlyToAnimationFinished OnFlyToAnimationFinished;
 
+    public static void FlyToAnimationFinishedAt(Vector3 flyToPosition)
+    {
+        if (OnFlyToAnimationFinished != null) OnFlyToAnimationFinished(flyToPosition);
+    }
+
 
     void Awake()
     {

@@ -219,12 +219,13 @@ namespace DG.Tweening
         public static Sequence Sequence() => new Sequence();
         public static int Kill(object targetOrId, bool complete = false)
         {
+            if (targetOrId == null) return 0;
             var list = active.Where(t => !t.killed && Equals(t.target, targetOrId)).ToList();
             foreach (var t in list) t.DoKill(complete);
             return list.Count;
         }
         public static int Kill(object target, object id, bool complete = false) => 0;
-        public static bool IsTweening(object targetOrId) => active.Any(t => !t.killed && t.playing && !t.Complete && Equals(t.target, targetOrId));
+        public static bool IsTweening(object targetOrId) => targetOrId != null && active.Any(t => !t.killed && t.playing && !t.Complete && Equals(t.target, targetOrId));
         internal static IEnumerable<Tween> Of(object target) => active.Where(t => !t.killed && Equals(t.target, target)).ToList();
     }
 }
