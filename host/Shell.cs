@@ -109,23 +109,37 @@ namespace Host
             return parts;
         }
 
-        /// <summary>A hierarchy path (a/b/c, matched at its end) or a unique name; active objects first.</summary>
+        /// <summary>A hierarchy path (a/b/c, matched at its end) or a unique name; active objects first.
+        /// NAME#N in the path picks the Nth of several objects of that name, in tree order.</summary>
         public static GameObject Find(string path)
         {
-            // NAME#N picks the Nth of several objects of that name, in tree order.
-            int nth = 0, hash = path.LastIndexOf('#');
-            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
             var parts = path.Split('/');
+            int cut = System.Array.FindIndex(parts, p => p.Contains('#'));
+            if (cut >= 0)
+            {
+                int hash = parts[cut].LastIndexOf('#');
+                if (!int.TryParse(parts[cut].Substring(hash + 1), out int nth) || nth < 1) throw new ArgumentException("no object " + path);
+                parts[cut] = parts[cut].Substring(0, hash);
+                var found = All().Where(g => Matches(g.transform, parts.Take(cut + 1).ToArray())).Skip(nth - 1).FirstOrDefault();
+                var rest = string.Join("/", parts.Skip(cut + 1));
+                var target = found == null ? null : rest == "" ? found.transform : found.transform.Find(rest);
+                return target != null ? target.gameObject : throw new ArgumentException("no object " + path);
+            }
+            var all = All();
+            var matches = all.Where(g => Matches(g.transform, parts)).ToList();
+            // A button may also be named by its label, as a player reads it.
+            if (matches.Count == 0) matches = all.Where(g => g.GetComponent<Selectable>() != null && Label(g) == path).ToList();
+            if (matches.Count > 1 && matches.Any(g => g.activeInHierarchy)) matches = matches.Where(g => g.activeInHierarchy).ToList();
+            if (matches.Count == 0) throw new ArgumentException("no object " + path);
+            if (matches.Count > 1) throw new ArgumentException("more than one object " + path);
+            return matches[0];
+        }
+
+        static List<GameObject> All()
+        {
             var all = new List<GameObject>();
             foreach (var root in Engine.Roots) Collect(root.transform, all);
-            var found = all.Where(g => Matches(g.transform, parts)).ToList();
-            // A button may also be named by its label, as a player reads it.
-            if (found.Count == 0) found = all.Where(g => g.GetComponent<Selectable>() != null && Label(g) == path).ToList();
-            if (nth > 0) found = found.Skip(nth - 1).Take(1).ToList();
-            if (found.Count > 1 && found.Any(g => g.activeInHierarchy)) found = found.Where(g => g.activeInHierarchy).ToList();
-            if (found.Count == 0) throw new ArgumentException("no object " + path);
-            if (found.Count > 1) throw new ArgumentException("more than one object " + path);
-            return found[0];
+            return all;
         }
 
         static string Label(GameObject go)

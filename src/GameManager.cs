@@ -370,7 +370,7 @@ public class GameManager : MonoBehaviour
 
         if (!LevelDataBase.isVaildLevelNo(currentChapter, currentLevel))
         {
-            if (currentChapter < LevelDataBase.lastChapter)
+            if (currentChapter < LevelDataBase.lastChapter - 1)
             {
                 currentChapter += 1;
                 currentLevel = 0;

@@ -10,6 +10,17 @@ namespace Game.Tests
 
         protected void Open(string scene) => Shell = Shell.Start(scene);
 
+        /// <summary>Chooses a level in LevelSelect, as a player does, and waits for it to load.</summary>
+        protected void OpenLevel(int chapter, int level)
+        {
+            Open("LevelSelect");
+            Do($"click BtnLevel{chapter}", $"click \"BtnLevel{chapter} - {level}\"", "wait 1.2");
+        }
+
+        protected static string Text(string path)
+            => Obj(path).GetComponent<UnityEngine.UI.Text>()?.text ?? Get<TMPro.TextMeshProUGUI>(path).text;
+        protected static bool Active(string path) => Obj(path).activeInHierarchy;
+
         protected string Do(params string[] lines)
         {
             string output = "";

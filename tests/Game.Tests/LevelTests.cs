@@ -1,0 +1,187 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelTests : Play
+    {
+        const string Wheat = "SideSlot(Clone)#1", Cow = "SideSlot(Clone)#2", Chicken = "SideSlot(Clone)#3";
+
+        [Fact]
+        public void LevelStartsWithItsMapPanelsCardsAndClock()
+        {
+            OpenLevel(1, 1);
+            Assert.Equal("LEVEL_Combined", Scene);
+            Assert.True(Active("Tiles/0,2,Grass"));
+            Assert.True(Active("Tiles/1,1,Rock/Tile_Item/rock"));
+            Assert.Equal("3", Text(Wheat + "/Num"));
+            Assert.True(Active("ActionPanel/Shovel"));
+            Assert.False(Active("ActionPanel/Harvest"));
+            Assert.Equal(2, Obj("BuyerDisplayNode").transform.childCount);
+            Do("wait 3");
+            Assert.Equal("3 / 3", Text("ClientSlot(Clone)#2/Orders/DemandSlot(Clone)/Num"));
+            // The clock starts after the cards' wait: 2.5 s a card and 1.5 s an order.
+            Do("wait 3");
+            Assert.False(TimeCounter.init);
+            Do("wait 3");
+            Assert.True(TimeCounter.init);
+            Do("wait 5");
+            Assert.InRange(Get<Image>("Clock/Ring3").fillAmount, 0.9f, 0.99f);
+        }
+
+        [Fact]
+        public void HarvestButtonShowsOnlyWhenChosen()
+        {
+            Open("LevelSelect");
+            Do("click \"Harvest Auto On\"", "click BtnLevel1", "click \"BtnLevel1 - 1\"", "wait 1.2");
+            Assert.True(Active("ActionPanel/Harvest"));
+        }
+
+        [Fact]
+        public void SeedIsPlantedOnGrassAndRefusedOnRock()
+        {
+            OpenLevel(1, 1);
+            Do("wait 3", $"down {Wheat}", "touch 1,1,Rock");
+            Assert.False(Obj("1,1,Rock/Tile_Item/wheat").activeSelf);
+            Assert.Equal("Cannot  plant Wheat here", Text("TipText"));
+            Assert.Equal("3", Text(Wheat + "/Num"));
+
+            Do("touch 0,0,Grass");
+            Assert.True(Active("0,0,Grass/Tile_Item/wheat/prefabs/seed"));
+            Assert.Equal("2", Text(Wheat + "/Num"));
+        }
+
+        [Fact]
+        public void PlantGrowsAndIsHarvestedByTouch()
+        {
+            OpenLevel(1, 1);
+            Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11");
+            Assert.True(Active("0,0,Grass/Tile_Item/wheat/prefabs/grown"));
+            Assert.True(Active("0,0,Grass/Tile_Item/wheat/StatusIcons(Clone)/ready"));
+            // The first order (2 wheat) took the stock when planting changed it; harvesting adds one.
+            Assert.Equal("0", Text(Wheat + "/Num"));
+            Do("touch 0,0,Grass");
+            Assert.Equal("1", Text(Wheat + "/Num"));
+            Assert.True(Active("0,0,Grass/Tile_Item/wheat/prefabs/seed"));
+        }
+
+        [Fact]
+        public void HarvestActionCollectsWhenTheButtonIsUsed()
+        {
+            Open("LevelSelect");
+            Do("click \"Harvest Auto On\"", "click BtnLevel1", "click \"BtnLevel1 - 1\"", "wait 1.2");
+            Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass");
+            Assert.Equal("0", Text(Wheat + "/Num"));
+            Do("down ActionPanel/Harvest", "touch 0,0,Grass");
+            Assert.Equal("1", Text(Wheat + "/Num"));
+        }
+
+        [Fact]
+        public void AnimalStarvesAndDiesUnlessFed()
+        {
+            OpenLevel(1, 2);
+            Do("wait 3", $"down {Chicken}", "touch 0,1,Grass", "wait 6");
+            Assert.True(Active("0,1,Grass/Tile_Item/chicken/StatusIcons(Clone)/hungry"));
+            Do("wait 12");
+            Assert.True(Active("0,1,Grass/Tile_Item/chicken/prefabs/die"));
+            // The chicken was an order's goal: the level is lost.
+            Assert.Equal("No more resources! Level failed!", Text("Question"));
+        }
+
+        [Fact]
+        public void FedCowProducesMilkThatIsHarvestedAndDelivered()
+        {
+            OpenLevel(1, 2);
+            Do("wait 3", $"down {Cow}", "touch 0,0,Grass", $"down {Wheat}", "touch 0,0,Grass");
+            Assert.Equal("5", Text(Wheat + "/Num"));
+            Do("wait 3", "touch 0,0,Grass", "wait 3", "touch 0,0,Grass", "wait 3");
+            Assert.True(Active("0,0,Grass/Tile_Item/cow/produce/box/box2"));
+            Do("touch 0,0,Grass");
+            Assert.Equal("1", Text("ProductSlot(Clone)/Num"));
+            Assert.Equal("1 / 1", Text("ClientSlot(Clone)#1/Orders/DemandSlot(Clone)/Num"));
+            Do("wait 3");
+            Assert.Equal("0", Text("ProductSlot(Clone)/Num"));
+            Assert.Equal(2, Obj("BuyerDisplayNode").transform.childCount);
+        }
+
+        [Fact]
+        public void ManureFromThePooActionAndFromAnimals()
+        {
+            OpenLevel(1, 2);
+            Do("wait 3");
+            Assert.True(Active("1,1,Grass/Tile_Status/Tile_Grass_Yellow"));
+            Do("down ActionPanel/Poo", "touch 1,1,Grass");
+            Assert.True(Active("1,1,Grass/Tile_Status/Tile_Grass_Green"));
+            Assert.Equal("2", Text("PooNum"));
+
+            Do($"down {Cow}", "touch 0,0,Grass", $"down {Wheat}", "touch 0,0,Grass", "wait 3", "touch 0,0,Grass", "wait 13");
+            Assert.True(Active("0,0,Grass/Tile_Item/cow/Poo/poo"));
+            Do("down ActionPanel/Poo", "down ActionPanel/Poo", "touch 0,0,Grass");
+            Assert.Equal("3", Text("SideSlot(Clone)#4/Num"));
+        }
+
+        [Fact]
+        public void DeliveringEveryCardWinsSavesTheStarsAndGoesOn()
+        {
+            OpenLevel(2, 2);
+            Do("wait 4", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass");
+            // In chapter 2 the card waits for its button.
+            Do("wait 2");
+            Assert.True(Active("BtnDeliver"));
+            Do("click BtnDeliver", "wait 2");
+            Assert.Equal("Level 2-2 passed!", Text("Question"));
+            Assert.Equal(3, PlayerPrefs.GetInt("c2l2"));
+            Do("click Replay", "wait 1.2");
+            Assert.Equal("3", Text(Wheat + "/Num"));
+            Assert.False(Active("GameOver"));
+        }
+
+        [Fact]
+        public void NextLevelFollowsAWin()
+        {
+            OpenLevel(1, 1);
+            Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass",
+               $"down {Wheat}", "touch 0,1,Grass", "wait 11", "touch 0,0,Grass", "touch 0,1,Grass", "wait 11", "touch 0,0,Grass", "wait 3");
+            Assert.Equal("Level 1-1 passed!", Text("Question"));
+            Do("click \"Next level\"", "wait 1.2");
+            Assert.Equal("1-2", GameManager.Instance.currentLevelNo);
+            Assert.Equal("Cow and chicken", LevelDataBase.getLevelName());
+        }
+
+        [Fact]
+        public void NextLevelRollsIntoTheNextChapterAndEndsAtLevelSelect()
+        {
+            Open("LevelSelect");
+            GameManager.Instance.levelPair = new Vector2Int(0, 2);
+            Do("wait 1.2");
+            GameManager.Instance.GotoNextLevel();
+            Do("wait 1.2");
+            Assert.Equal("2-1", GameManager.Instance.currentLevelNo);
+            GameManager.Instance.levelPair = new Vector2Int(1, 1);
+            Do("wait 1.2");
+            GameManager.Instance.GotoNextLevel();
+            Do("wait 1.2");
+            Assert.Equal("LevelSelect", Scene);
+            Assert.Equal(-1, GameManager.Instance.currentLevel);
+        }
+
+        [Fact]
+        public void TimeOutLosesAndBackReturnsToLevelSelect()
+        {
+            OpenLevel(2, 2);
+            Do("wait 65");
+            Assert.Equal("Time is out! Level failed!", Text("Question"));
+            Do("click \"Back to level select\"", "wait 1.2");
+            Assert.Equal("LevelSelect", Scene);
+        }
+
+        [Fact]
+        public void FeedingTheLastGoalItemLoses()
+        {
+            OpenLevel(1, 3);
+            Do("wait 3", $"down {Cow}", "touch 0,0,Grass", $"down {Wheat}", "touch 0,0,Grass", "wait 1");
+            Assert.Equal("No more resources! Level failed!", Text("Question"));
+        }
+    }
+}
