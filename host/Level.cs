@@ -44,6 +44,46 @@ namespace Host
             PopUps(canvas, clock);
             Fade(canvas);
             Tutorial(canvas, actions);
+            Extras(canvas, actions);
+        }
+
+        static void Extras(Transform canvas, Transform actions)
+        {
+            Text("LevelText", canvas).gameObject.AddComponent<LevelText>();
+            var editor = Button("BtnEditor", canvas);
+            Text("Text", editor.transform, "Editor");
+            editor.onClick.AddPersistentListener(editor.gameObject.AddComponent<JumpToEditor>(), "OpenEditor");
+
+            var pause = Go("Pause", canvas);
+            var background = Button("Background", pause.transform);
+            background.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+            var panel = Go("MUISCANDSOUND", pause.transform, false);
+            var music = Go("MusicSlider", panel.transform).AddComponent<Slider>();
+            var sound = Go("SoundSlider", panel.transform).AddComponent<Slider>();
+            Add<SoundSettingDisplay>(panel, ("musicSlider", music), ("soundSlider", sound));
+            var button = Button("BtnPause", pause.transform);
+            Image(Go("ImgPlay", button.transform), "play");
+            Text("Text", button.transform);
+            pause.AddComponent<PauseDisplay>();
+
+            var season = Go("SeasonChange", canvas);
+            season.AddComponent<Animation>();
+            var text = Go("SeasonText", season.transform);
+            text.AddComponent<CanvasGroup>().alpha = 0;
+            Go("Text", text.transform).AddComponent<TextMeshProUGUI>();
+            var coming = Go("SeasonComing", season.transform);
+            var comingGroup = coming.AddComponent<CanvasGroup>();
+            comingGroup.alpha = 0;
+            var comingText = Go("Text", coming.transform).AddComponent<TextMeshProUGUI>();
+            Add<SeasonChangeAnim>(season, ("text", text.transform), ("playSpeed", 1f), ("seasonComingCanvasGroup", comingGroup),
+                ("tMProSeasonComing", comingText), ("weatherManager", Object.FindObjectOfType<WeatherManager>()));
+
+            var hands = Go("Hands", canvas.Find("CanvasPortrait"));
+            var left = Go("LeftHand", hands.transform).AddComponent<Toggle>();
+            var right = Go("RightHand", hands.transform).AddComponent<Toggle>();
+            Add<RightHandLeftHandHelper>(hands, ("leftHandToggle", left), ("rightHandToggle", right), ("rtActionPlanel", (RectTransform)actions),
+                ("rtSeedContent", (RectTransform)canvas.Find("SidePanel/Viewport/Content")), ("rtAccelerate", (RectTransform)actions.Find("Accelerate")),
+                ("isPortrait", true));
         }
 
         static void Cursor(Transform canvas)

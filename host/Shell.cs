@@ -205,14 +205,16 @@ namespace Host
         static string Touch(List<GameObject> path)
         {
             if (path.Count == 0) throw new ArgumentException("missing argument");
+            // Where each object was when the stroke began: one may be gone before the finger lifts.
+            var places = path.Select(go => (position: ScreenPosition(go), ui: UnderCanvas(go))).ToList();
             for (int i = 0; i <= path.Count; i++)
             {
-                var go = path[Math.Min(i, path.Count - 1)];
+                int k = Math.Min(i, path.Count - 1);
                 var phase = i == 0 ? TouchPhase.Began : i == path.Count ? TouchPhase.Ended : TouchPhase.Moved;
-                Input.AddTouch(new UnityEngine.Touch { fingerId = 0, position = ScreenPosition(go), phase = phase });
-                Input.mousePosition = ScreenPosition(go);
-                Input.PointerOverUI = UnderCanvas(go);
-                Input.Pointed.Add(go);
+                Input.AddTouch(new UnityEngine.Touch { fingerId = 0, position = places[k].position, phase = phase });
+                Input.mousePosition = places[k].position;
+                Input.PointerOverUI = places[k].ui;
+                if (path[k]) Input.Pointed.Add(path[k]);
                 Step();
             }
             return "";

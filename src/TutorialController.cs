@@ -77,6 +77,19 @@ public class TutorialController : MonoBehaviour
     {
         CameraMoveAndZoom.OnCameraZoom -= OnCameraZoom;
         CanvasHandler.OnCanvasDirectionChange -= OnCanvasDirectionChange;
+        // A step left unfinished keeps its handler on these static events; the next level must
+        // not call into this destroyed controller.
+        TileController.OnAnimalStarve -= OnAnimalStarve;
+        TileController.OnTileStateChange -= OnTileTypeChanged;
+        TileController.OnTileStateChange -= OnTileItemStageChanged;
+        ControlManager.OnTileSelected -= OnTileSelect;
+        ControlManager.OnActionSelected -= OnActionSelected;
+        ControlManager.OnItemSelected -= OnSeedItemSelect;
+        ControlManager.OnItemSelected -= OnSelectEatItem;
+        ClientSlotController.OnReadyToDeliverToClient -= OnReadyToDeliverToClient;
+        ClientSlotController.OnDeliveredToClient -= OnDeliveredToClient;
+        ShovelManager.EndingShovel -= OnShovelEnd;
+        AcceleratorButtonController.OnAccelarateStateChange -= OnAccelerateClicked;
         // Stops pending step, timer and mask invokes so they do not run on a destroyed object.
         CancelInvoke();
     }

@@ -119,12 +119,12 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> LiveObjects()
         {
-            var stack = new Stack<Transform>(roots.Concat(persistent).Select(g => g.transform).Reverse());
+            var stack = new Stack<Transform>(roots.Concat(persistent).Where(g => !g.destroyed).Select(g => g.tf).Reverse());
             while (stack.Count > 0)
             {
                 var t = stack.Pop();
-                if (t.gameObject.destroyed) continue;
-                yield return t.gameObject;
+                if (t.owner.destroyed) continue;
+                yield return t.owner;
                 for (int i = t.children.Count - 1; i >= 0; i--) stack.Push(t.children[i]);
             }
         }
@@ -175,9 +175,9 @@ namespace UnityEngine
         static IEnumerable<GameObject> Subtree(GameObject go, bool all = false)
         {
             yield return go;
-            foreach (var c in go.transform.children.ToList())
-                if (all || c.gameObject.activeFlag)
-                    foreach (var g in Subtree(c.gameObject, all)) yield return g;
+            foreach (var c in go.tf.children.ToList())
+                if (all || c.owner.activeFlag)
+                    foreach (var g in Subtree(c.owner, all)) yield return g;
         }
 
         internal static void QueueDestroy(Object obj, float time) => destroyQueue.Add((obj, time));
@@ -198,12 +198,12 @@ namespace UnityEngine
                     foreach (var c in g.components) c.destroyed = true;
                 }
                 foreach (var mb in mbs) behaviours.Remove(mb);
-                var p = go.transform.parentTransform;
-                if (p != null) p.children.Remove(go.transform); else RemoveRoot(go);
+                var p = go.tf.parentTransform;
+                if (p != null) p.children.Remove(go.tf); else RemoveRoot(go);
             }
             else if (obj is Component c)
             {
-                if (c is Transform) { DestroyNow(c.gameObject); return; }
+                if (c is Transform) { DestroyNow(c.owner); return; }
                 if (c is MonoBehaviour mb)
                 {
                     if (mb.awoken && mb.enabled && mb.owner.activeInHierarchy) Messages.Send(mb, "OnDisable");

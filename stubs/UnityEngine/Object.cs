@@ -54,8 +54,8 @@ namespace UnityEngine
     public class Component : Object
     {
         [NonSerialized] internal GameObject owner;
-        public GameObject gameObject => owner;
-        public Transform transform => owner.transform;
+        public GameObject gameObject => destroyed ? throw new MissingReferenceException(GetType().Name) : owner;
+        public Transform transform => gameObject.transform;
         public override string name { get => owner.name; set => owner.name = value; }
         public string tag { get => owner.tag; set => owner.tag = value; }
         public T GetComponent<T>() => owner.GetComponent<T>();
@@ -87,6 +87,12 @@ namespace UnityEngine
         public bool isActiveAndEnabled => enabled && owner.activeInHierarchy;
     }
 
+    /// <summary>Thrown when a destroyed object is used, as in Unity.</summary>
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string what) : base("The object of type " + what + " has been destroyed but you are still trying to access it.") { }
+    }
+
     public sealed class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
@@ -108,13 +114,15 @@ namespace UnityEngine
             foreach (var t in types) AddComponent(t);
         }
 
-        public Transform transform => (Transform)components[0];
+        public Transform transform => destroyed ? throw new MissingReferenceException(name) : tf;
+        internal Transform tf => (Transform)components[0];
         public GameObject gameObject => this;
         public bool activeSelf => activeFlag;
-        public bool activeInHierarchy => !isAsset && !destroyed && activeFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => !isAsset && !destroyed && activeFlag && (tf.parentTransform == null || tf.parentTransform.owner.activeInHierarchy);
 
         public void SetActive(bool value)
         {
+            if (destroyed) throw new MissingReferenceException(name);
             if (activeFlag == value) return;
             bool was = activeInHierarchy;
             activeFlag = value;

@@ -1,0 +1,181 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ExtrasTests : Play
+    {
+        const string Giant = "0,2;1,2;0,3;1,3";
+
+        [Fact]
+        public void ShovelDigsARockIntoGrassAndGrassIntoAPool()
+        {
+            OpenLevel(1, 1);
+            Do("wait 3", "down ActionPanel/Shovel", "touch 1,1,Rock", "wait 2");
+            Assert.InRange(Get<Image>("Shovel/Loading").fillAmount, 0.7f, 0.9f);
+            Assert.True(Get<ActionSlotController>("ActionPanel/Shovel").ActionDisabled);
+            Assert.True(Active("1,1,Rock/Action_Status/Shovel/Shovelbar Canvas"));
+            Do("wait 9.5");
+            Assert.False(Obj("1,1,Rock/Tile_Item/rock").activeSelf);
+            Assert.False(Get<ActionSlotController>("ActionPanel/Shovel").ActionDisabled);
+
+            Do("down ActionPanel/Shovel", "touch 0,0,Grass", "wait 11.5");
+            Assert.True(Active("Tiles/0,0,Pool"));
+            Do("down ActionPanel/Shovel", "touch 0,0,Pool", "wait 11.5");
+            Assert.True(Active("Tiles/0,0,Grass"));
+        }
+
+        [Fact]
+        public void TouchingADigAsksWhetherToStopIt()
+        {
+            OpenLevel(1, 1);
+            Do("wait 3", "down ActionPanel/Shovel", "touch 0,0,Grass", "wait 2", "touch 0,0,Grass");
+            Assert.True(PauseHandler.IsGamePause);
+            Assert.True(Active("CancelDig"));
+            Do("click BtnNo");
+            Assert.False(PauseHandler.IsGamePause);
+            Assert.True(ShovelManager.Instance.isUsing);
+            Do("touch 0,0,Grass", "click BtnYes", "wait 12");
+            Assert.False(ShovelManager.Instance.isUsing);
+            Assert.True(Active("Tiles/0,0,Grass"));
+        }
+
+        [Fact]
+        public void ShovelRemovesAGrowingItemAndRefundsIt()
+        {
+            OpenLevel(1, 1);
+            Do("wait 3", "down SideSlot(Clone)", "touch 0,0,Grass", "wait 1", "down ActionPanel/Shovel", "touch 0,0,Grass");
+            Assert.False(Obj("0,0,Grass/Tile_Item/wheat").activeSelf);
+            // Planting changed the stock, so the first order took two; the shovel gave one back.
+            Assert.Equal("1", Text("SideSlot(Clone)/Num"));
+        }
+
+        [Fact]
+        public void BigItemMergesFourGrassTilesAndTheShovelSplitsThem()
+        {
+            OpenLevel(2, 1);
+            Do("wait 3", "down SideSlot(Clone)#3", "touch 0,2,Grass");
+            Assert.False(Obj("Tiles/1,3,Grass").activeSelf);
+            Do($"touch \"{Giant}\"");
+            Assert.True(Active($"{Giant}/Tile_Item/appletree"));
+            Assert.Equal("0", Text("SideSlot(Clone)#3/Num"));
+            Do("down ActionPanel/Shovel", $"touch \"{Giant}\"", "wait 1");
+            Assert.True(Active("Tiles/1,3,Grass"));
+            Assert.StartsWith("error", Do($"show \"{Giant}\""));
+            Assert.Equal("1", Text("SideSlot(Clone)#3/Num"));
+        }
+
+        [Fact]
+        public void PauseOpensTheSoundPanelWhoseSlidersSetAndKeepTheVolumes()
+        {
+            OpenLevel(1, 1);
+            Do("click BtnPause");
+            Assert.True(PauseHandler.IsGamePause);
+            Assert.True(Active("MUISCANDSOUND"));
+            Do("slide MusicSlider 0.3", "slide SoundSlider 0.5", "click Pause/Background", "wait 1");
+            Assert.False(PauseHandler.IsGamePause);
+            Assert.Equal(0f, Get<Image>("Pause/Background").color.a, 2);
+            Assert.Equal(0.3f, MusicManager.Instance.musicSource.volume, 3);
+            Assert.Equal(0.5f, SoundManager.Instance.efxSources[0].volume, 3);
+
+            OpenLevel(1, 1);
+            Do("click BtnPause");
+            Assert.Equal(0.3f, Get<Slider>("MusicSlider").value, 3);
+            Assert.Equal(0.5f, Get<Slider>("SoundSlider").value, 3);
+            Do("click BtnPause");
+            Assert.False(PauseHandler.IsGamePause);
+        }
+
+        [Fact]
+        public void AccelerateDoublesTheSpeedAndBack()
+        {
+            OpenLevel(1, 1);
+            Do("click Accelerate");
+            Assert.Equal(2f, Time.timeScale);
+            Assert.Equal("speed_double", Get<Image>("Accelerate").sprite.name);
+            Do("click Accelerate");
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void SeasonsAnnounceTheirChangeAndRecolourTheSlots()
+        {
+            OpenLevel(2, 1);
+            Assert.Equal("yellowSprite", Get<Image>("SideSlot(Clone)#2").sprite.name);
+            Do("wait 25.5");
+            Assert.Equal("Summer is coming", Text("SeasonComing/Text"));
+            Assert.True(Get<CanvasGroup>("SeasonComing").alpha > 0.5f);
+            Do("wait 5");
+            Assert.Equal("Summer", Text("SeasonText/Text"));
+            Assert.Equal("Summer", WeatherManager.Instance.curSeason);
+            Assert.Equal("greenSpite", Get<Image>("SideSlot(Clone)#2").sprite.name);
+            Assert.True(Active("Indicator/vegefish"));
+        }
+
+        [Fact]
+        public void HandChoiceMirrorsThePanelsAndIsRemembered()
+        {
+            OpenLevel(1, 1);
+            Assert.True(Get<Toggle>("RightHand").isOn);
+            Do("click LeftHand");
+            Assert.False(Get<Toggle>("RightHand").isOn);
+            Assert.Equal(TextAnchor.LowerLeft, Get<VerticalLayoutGroup>("ActionPanel").childAlignment);
+            Assert.Equal(GridLayoutGroup.Corner.UpperLeft, Get<GridLayoutGroup>("SidePanel/Viewport/Content").startCorner);
+            OpenLevel(1, 1);
+            Assert.True(Get<Toggle>("LeftHand").isOn);
+        }
+
+        [Fact]
+        public void TurningTheScreenSwitchesCanvasesAndFitsTheCamera()
+        {
+            OpenLevel(1, 2);
+            Do("orient landscape");
+            Assert.True(Active("CanvasLandscape"));
+            Assert.False(Active("CanvasPortrait"));
+            Assert.Equal(2.5f, Camera.main.orthographicSize);
+            Do("orient portrait");
+            Assert.True(Active("CanvasPortrait"));
+            Assert.Equal(4f, Camera.main.orthographicSize);
+        }
+
+        [Fact]
+        public void TutorialLeadsThroughItsStepsBeforeTheClockStarts()
+        {
+            OpenLevel(1, 1);
+            Do("wait 1");
+            Assert.True(Active("TutorialMask"));
+            Assert.False(TimeCounter.init);
+            // After the cards' wait the first step points at the wheat seeds.
+            Do("wait 8");
+            Assert.True(TimeCounter.init);
+            Assert.True(Active("TutorialHand"));
+            Assert.Equal(Obj("SideSlot(Clone)").transform.position, Obj("TutorialMask").transform.position);
+            Do("down SideSlot(Clone)", "wait 1");
+            Assert.True(Active("TutorialMask"));
+            Assert.Equal(Camera.main.WorldToScreenPoint(Obj("0,0,Grass").transform.position + new Vector3(0.3f, 0, 0.3f)),
+                Obj("TutorialMask").transform.position);
+            Do("touch 0,0,Grass", "wait 1");
+            Assert.False(Active("TutorialMask"));
+        }
+
+        [Fact]
+        public void UnfinishedTutorialDoesNotFollowIntoTheReplay()
+        {
+            OpenLevel(1, 1);
+            Do("wait 9");
+            GameManager.Instance.Replay();
+            Do("wait 1.2", "wait 9", "down SideSlot(Clone)", "touch 0,0,Grass");
+            Assert.True(Active("0,0,Grass/Tile_Item/wheat"));
+        }
+
+        [Fact]
+        public void EditorButtonOpensTheEditorForThisLevel()
+        {
+            OpenLevel(1, 2);
+            Do("click Editor");
+            Assert.Equal("Editor", Scene);
+            Assert.Equal(1, GameManager.Instance.currentLevel);
+        }
+    }
+}
