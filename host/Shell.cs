@@ -53,17 +53,17 @@ namespace Host
                         Input.PressKey(Enum.Parse<KeyCode>(Arg(args, 1), true)); Step();
                         return "";
                     case "type":
-                        var field = Find(Arg(args, 1)).GetComponent<InputField>() ?? throw new ArgumentException("no InputField");
+                        var field = Usable<InputField>(Arg(args, 1));
                         field.text = string.Join(" ", args.Skip(2));
                         field.onEndEdit.Invoke(field.text);
                         Step();
                         return "";
                     case "slide":
-                        (Find(Arg(args, 1)).GetComponent<Slider>() ?? throw new ArgumentException("no Slider")).value = float.Parse(Arg(args, 2), CultureInfo.InvariantCulture);
+                        Usable<Slider>(Arg(args, 1)).value = float.Parse(Arg(args, 2), CultureInfo.InvariantCulture);
                         Step();
                         return "";
                     case "pick":
-                        (Find(Arg(args, 1)).GetComponent<Dropdown>() ?? throw new ArgumentException("no Dropdown")).value = int.Parse(Arg(args, 2));
+                        Usable<Dropdown>(Arg(args, 1)).value = int.Parse(Arg(args, 2));
                         Step();
                         return "";
                     case "toggle": return Pointer(args, true, true);
@@ -87,6 +87,14 @@ namespace Host
         }
 
         static void Step() => Engine.Step(FrameTime);
+
+        /// <summary>A control a player can use now: active, enabled and interactable.</summary>
+        static T Usable<T>(string path) where T : Selectable
+        {
+            var control = Find(path).GetComponent<T>() ?? throw new ArgumentException("no " + typeof(T).Name + " on " + path);
+            if (!control.isActiveAndEnabled || !control.interactable) throw new ArgumentException(path + " can't be used now");
+            return control;
+        }
 
         static string Arg(List<string> args, int i) => i < args.Count ? args[i] : throw new ArgumentException("missing argument");
 

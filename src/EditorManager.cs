@@ -498,6 +498,8 @@ public class EditorManager : MonoBehaviour {
             // Listeners are added on every InitEditor, so RestartEditor stacks duplicate handlers
             // on these toggles and input fields.
             toggle.onValueChanged.AddListener((value)=> { OnToggleClick(toggle, value); });
+            // The amount typed in the toggle's field (child 2) is the resource's starting number.
+            toggle.transform.GetChild(2).GetComponent<InputField>().onEndEdit.AddListener((str) => { AddResourceContent(toggle.name, Convert.ToInt32(str)); });
         }
         resourcelist = LevelDataBase.getInitResources();
         //设定UI

@@ -31,6 +31,7 @@ public class SingleDemandSlotController : MonoBehaviour
         private void OnDestroy()
         {
             GameManager.OnUpdateItemNum -= CheckAchieved;
+            SideSlotController.OnFlyToAnimationFinished -= OnReceiveAnimationFinished;
         }
 
         /// <summary>

@@ -210,8 +210,10 @@ namespace DG.Tweening
         {
             foreach (var t in active.ToList())
             {
-                if (t.target is UnityEngine.Object o && !o) { t.killed = true; }
-                else t.Advance(Time.deltaTime);
+                if (t.target is UnityEngine.Object o && !o) { t.killed = true; continue; }
+                // Safe mode: an error in a tween or its callback is logged and the tween dropped.
+                try { t.Advance(Time.deltaTime); }
+                catch (Exception e) { Debug.LogException(e); t.killed = true; }
             }
             active.RemoveAll(t => t.killed);
         }

@@ -63,6 +63,7 @@ namespace MiniJSON
                     foreach (var x in list) Write(w, x);
                     w.WriteEndArray();
                     break;
+                case float f when f != Math.Floor(f): w.WriteNumberValue(f); break;
                 case float f: WriteNumber(w, f); break;
                 case double d: WriteNumber(w, d); break;
                 case decimal m: WriteNumber(w, (double)m); break;

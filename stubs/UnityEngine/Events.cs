@@ -11,25 +11,26 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        internal List<(object target, MethodInfo method)> persistent = new List<(object, MethodInfo)>();
+        internal List<(object target, MethodInfo method, object[] args)> persistent = new List<(object, MethodInfo, object[])>();
 
-        /// <summary>Wires a listener as a scene would: the target's public method, by name.</summary>
-        public void AddPersistentListener(object target, string methodName)
-            => persistent.Add((target, target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)));
+        /// <summary>Wires a listener as a scene would: the target's public method, by name, with the
+        /// event's own arguments or with fixed ones.</summary>
+        public void AddPersistentListener(object target, string methodName, params object[] args)
+            => persistent.Add((target, target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), args));
 
         internal UnityEventBase CloneWith(Func<object, object> remap)
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-            foreach (var (t, m) in persistent) copy.persistent.Add((remap(t), m));
+            foreach (var (t, m, a) in persistent) copy.persistent.Add((remap(t), m, a));
             return copy;
         }
 
         protected void InvokePersistent(object[] args)
         {
-            foreach (var (t, m) in persistent.ToArray())
+            foreach (var (t, m, fixedArgs) in persistent.ToArray())
             {
                 if (t is Object o && !o) continue;
-                try { m.Invoke(t, m.GetParameters().Length == 0 ? null : args); }
+                try { m.Invoke(t, m.GetParameters().Length == 0 ? null : fixedArgs.Length > 0 ? fixedArgs : args); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             }
         }

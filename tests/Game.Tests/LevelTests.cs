@@ -138,6 +138,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DeliveryCutShortByLeavingTheLevelDoesNotHauntTheNextPlay()
+        {
+            OpenLevel(1, 1);
+            Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 1.1", "click Editor", "click BtnSaveAndPlay");
+            Do("wait 0.2", "wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 2");
+            Assert.Equal(1, Obj("BuyerDisplayNode").transform.childCount);
+        }
+
+        [Fact]
         public void NextLevelFollowsAWin()
         {
             OpenLevel(1, 1);
