@@ -12,6 +12,10 @@ namespace Host
         /// <summary>Registers the build list: 0 Title, 1 Demo, 2 Editor, 3 LevelSelect, 4 LEVEL_Combined.</summary>
         public static void Register()
         {
+            // The project's script execution order: the note and the tiles are set up before the
+            // demo's counters use them.
+            Engine.ExecutionOrder[typeof(NoteController)] = -1;
+            Engine.ExecutionOrder[typeof(TileGenerator)] = -1;
             Engine.AddScene("Title", Title);
             Engine.AddScene("Demo", Demo);
             Engine.AddScene("Editor", Editor);

@@ -221,6 +221,8 @@ namespace Host
                 var phase = i == 0 ? TouchPhase.Began : i == path.Count ? TouchPhase.Ended : TouchPhase.Moved;
                 Input.AddTouch(new UnityEngine.Touch { fingerId = 0, position = places[k].position, phase = phase });
                 Input.mousePosition = places[k].position;
+                // As on a phone, the first finger also acts as the left mouse button.
+                Input.SetMouse(phase == TouchPhase.Began, phase != TouchPhase.Ended, phase == TouchPhase.Ended);
                 Input.PointerOverUI = places[k].ui;
                 if (path[k]) Input.Pointed.Add(path[k]);
                 Step();

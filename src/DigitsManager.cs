@@ -593,6 +593,13 @@ public class DigitsManager : MonoBehaviour
         }
         Goal goal = goals[ilevel];
         int num = GetNumOfTileOrCrop(goal.isArea, goal.type);
+        // A crop goal can't be met any more once its crop can't come back: no seed of it left and
+        // no live tile holding it.
+        if (!goal.isArea && num < goal.num && !add(goal.type + "Seed", true) && TileGenerator.numTileOfType(goal.type) == 0) {
+            PauseGame();
+            FailGame(CropSpriteFromType(goal.type));
+            return;
+        }
         if (num.ToString() != txtNow.text) {
             // A change is shown only when no tween is running on the text. Changes made during the
             // 0.4 s pulse are picked up on a later frame, jumping straight to the latest value.

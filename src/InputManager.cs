@@ -53,6 +53,9 @@ public class InputManager : MonoBehaviour
         spCurser.sprite = CurserSprite(_state);
         isDigging = false;
         spriteManager = SpriteManager.Instance;
+        textNodificationSequence = DOTween.Sequence();
+        curserScalingSequence = DOTween.Sequence();
+        buttonScalingSequence = DOTween.Sequence();
     }
 
     public void ReLoadStartScene()
@@ -216,6 +219,7 @@ public class InputManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        _state = GetHotKey();
         // Child 7 holds the digging highlight while isDigging is true, so only children 0..6 are
         // parked off-screen then; otherwise all eight area highlights (0..7) are reset each frame.
         int _childIndex = isDigging ? 7 : 8;

@@ -229,6 +229,7 @@ public class TileSimple : MonoBehaviour
         cDyingColor = starveBar.GetComponent<SpriteRenderer>().color;
         inputManager = GameObject.Find("InputManager").GetComponent<InputManager>();
         tileGenerator = GameObject.Find("TileGenerator").GetComponent<TileGenerator>();
+        cropSequence = DOTween.Sequence();
     }
 
     /// <summary>

@@ -1,0 +1,122 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class DemoTests : Play
+    {
+        static DigitsManager Digits => Object.FindObjectOfType<DigitsManager>();
+        static string Tile(OldTileType type) => "\"" + Object.FindObjectsOfType<TileSimple>().First(t => t.getType() == type).name + "\"";
+        static int Count(OldTileType type) => Object.FindObjectsOfType<TileSimple>().Count(t => t.getType() == type);
+
+        void StartDemo()
+        {
+            Open("Title");
+            Do("mouse", "wait 2.2");
+        }
+
+        /// <summary>Through the first goal: notes, the shovel, the stone dug, the fish won.</summary>
+        void ToSecondGoal()
+        {
+            StartDemo();
+            Do("click Note", "wait 1", "click Note", "wait 1", "down BtnClear", $"touch {Tile(OldTileType.Stone)}", "wait 3",
+               "click Note", "wait 2", "click Note", "wait 2");
+        }
+
+        [Fact]
+        public void TitleLeadsIntoTheDemoWhichWaitsOnItsFirstGoal()
+        {
+            StartDemo();
+            Assert.Equal("Demo", Scene);
+            Assert.Equal(4, Object.FindObjectsOfType<TileSimple>().Length);
+            Assert.Equal(1, Count(OldTileType.Stone));
+            Assert.Equal("Dig the stone: make 4 plots of ground.", Text("Note/Paper/Desc"));
+            Assert.True(Digits.isGamePause);
+            Do("click Note", "wait 1");
+            Assert.False(Digits.isGamePause);
+            Assert.StartsWith("Shovel has multiple usage", Text("Note/Paper/Desc"));
+            Assert.True(Get<Button>("BtnClear").interactable);
+        }
+
+        [Fact]
+        public void ToolsAreChosenOnTheirButtonsAndDisabledOnesRefuse()
+        {
+            StartDemo();
+            Do("click Note", "wait 1", "click Note", "wait 1", "down BtnGrass", "wait 0.2");
+            Assert.Equal(ManipulationState.wheat, ItemDragHandler.currentState);
+            Assert.Equal(1.2f, Obj("BtnGrass").transform.localScale.x, 2);
+            Do("down BtnPigSeed");
+            Assert.Equal(ManipulationState.wheat, ItemDragHandler.currentState);
+        }
+
+        [Fact]
+        public void DiggingTheStoneMeetsTheFirstGoalWhoseGainGrowsTheGrid()
+        {
+            StartDemo();
+            Do("click Note", "wait 1", "click Note", "wait 1", "down BtnClear", $"touch {Tile(OldTileType.Stone)}", "wait 3");
+            Assert.Equal(0, Count(OldTileType.Stone));
+            Assert.Equal("4", Text("Canvas/Now"));
+            Assert.Equal("You won a fish!", Text("Note/Paper/Desc"));
+            Do("click Note", "wait 2");
+            Assert.Equal("1", Text("BtnFishSeed/Text"));
+            Assert.Equal("Raise fish in the pond and feed them grass: get 2 fish.", Text("Note/Paper/Desc"));
+            Do("click Note", "wait 2");
+            Assert.Equal(16, Object.FindObjectsOfType<TileSimple>().Length);
+            Assert.Equal(1, Count(OldTileType.Pool));
+        }
+
+        [Fact]
+        public void FishArePlacedInPondsFedRaisedAndHarvested()
+        {
+            ToSecondGoal();
+            Do("down BtnFishSeed", $"touch {Tile(OldTileType.Ground)}");
+            Assert.Equal("Fishes can't be placed here.", Text("Notification"));
+            Do($"touch {Tile(OldTileType.Pool)}", "wait 0.5");
+            Assert.Equal(1, Count(OldTileType.vegefish));
+            Assert.Equal("0", Text("BtnFishSeed/Text"));
+            var fish = Tile(OldTileType.vegefish);
+            Do("wait 1", "down BtnGrass", $"touch {fish}", $"touch {fish}", $"touch {fish}", "wait 1");
+            Assert.Equal(0, Digits.numGrass);
+            Do("wait 15");
+            Assert.Equal("fish_mature", Get<SpriteRenderer>(fish.Trim('"') + "/Crop").sprite.name);
+            Do("wait 6");
+            Assert.True(Obj(fish.Trim('"')).transform.Find("ManureNode").childCount > 0);
+            Do("down BtnGet", $"touch {fish}", "wait 3");
+            Assert.Equal(2, Digits.numFish);
+            Assert.Equal("3", Text("BtnGrassSeed/Text"));
+            Assert.Equal("Harvest 8 grass.", Text("Note/Paper/Desc"));
+        }
+
+        [Fact]
+        public void SeasonsAndDateTurnAndSpacePausesUnderTheWhiteMask()
+        {
+            StartDemo();
+            Do("click Note", "wait 1", "click Note", "wait 1");
+            var date = Text("DateText");
+            Do("wait 61");
+            Assert.Equal("Summer", Get<Image>("CurrentSeason").sprite.name);
+            Assert.NotEqual(date, Text("DateText"));
+            Do("key Space", "wait 0.5");
+            Assert.True(Digits.isGamePause);
+            Assert.True(Get<Image>("WhiteMask").color.a > 0.5f);
+            Do("key Space", "wait 0.5");
+            Assert.False(Digits.isGamePause);
+            Assert.Equal(0f, Get<Image>("WhiteMask").color.a);
+        }
+
+        [Fact]
+        public void LosingTheLastFishShowsTheFailNoteAndRRestarts()
+        {
+            ToSecondGoal();
+            Do("down BtnFishSeed", $"touch {Tile(OldTileType.Pool)}", "wait 30");
+            Assert.StartsWith("Oh No! You ran out", Text("Note/Paper/Desc"));
+            Assert.True(Digits.isGamePause);
+            Do("key R", "wait 0.1");
+            Assert.Equal("Title", Scene);
+            Do("mouse", "wait 2.2");
+            Assert.Equal("Dig the stone: make 4 plots of ground.", Text("Note/Paper/Desc"));
+        }
+    }
+}
