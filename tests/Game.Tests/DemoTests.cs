@@ -90,6 +90,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GrassIsPlantedAndHarvestedWithItsRipeNeighboursUntilTheLastGoalEnds()
+        {
+            ToSecondGoal();
+            var fish = (Do("down BtnFishSeed", $"touch {Tile(OldTileType.Pool)}") + Tile(OldTileType.vegefish));
+            Do("wait 1", "down BtnGrass", $"touch {fish}", $"touch {fish}", $"touch {fish}", "wait 16", "down BtnGet", $"touch {fish}", "wait 3", "click Note", "wait 2");
+            // A fertile plot with two fertile plots around it.
+            var fertile = Object.FindObjectsOfType<TileSimple>().Where(t => t.getType() == OldTileType.Ground && t.FertilizerOfSoil > 0.5f).ToList();
+            var center = fertile.First(t => fertile.Count(n => n != t && System.Math.Abs(n.getRow() - t.getRow()) <= 1 && System.Math.Abs(n.getCol() - t.getCol()) <= 1) >= 2);
+            var row = new[] { center }.Concat(fertile.Where(n => n != center && System.Math.Abs(n.getRow() - center.getRow()) <= 1
+                && System.Math.Abs(n.getCol() - center.getCol()) <= 1).Take(2)).ToList();
+            Do("down BtnGrassSeed", "touch " + string.Join(" ", row.Select(t => $"\"{t.name}\"")), "wait 1");
+            Assert.All(row, t => Assert.Equal(OldTileType.wheat, t.getType()));
+            Assert.Equal(0, Digits.numGrassSeed);
+            Do("wait 10");
+            Assert.All(row, t => Assert.Equal(OldTileState.harvest, t.getState()));
+            Do("down BtnGet", $"touch \"{row[0].name}\"", "wait 3");
+            Assert.Equal(6, Digits.numGrass);
+            Assert.Equal("6", Text("Canvas/Now"));
+            Do("wait 10", $"touch \"{row[0].name}\"", "wait 3");
+            Assert.StartsWith("You finished all the tasks", Text("Note/Paper/Desc"));
+        }
+
+        [Fact]
         public void SeasonsAndDateTurnAndSpacePausesUnderTheWhiteMask()
         {
             StartDemo();
