@@ -46,8 +46,8 @@ namespace Host
                     case "exit": return Send<IPointerExitHandler>(Find(Arg(args, 1)), (h, d) => h.OnPointerExit(d));
                     case "touch": return Touch(args.Skip(1).Select(Find).ToList());
                     case "mouse":
-                        Input.SetMouse(true, true, false); Step();
-                        Input.SetMouse(false, false, true); Step();
+                        Input.SetMouseDown(true); Step();
+                        Step();
                         return "";
                     case "key":
                         Input.PressKey(Enum.Parse<KeyCode>(Arg(args, 1), true)); Step();
@@ -195,7 +195,7 @@ namespace Host
                 EventSystem.Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d));
                 Input.PointerOverUI = UnderCanvas(go);
                 Input.Pointed.Add(go);
-                Input.SetMouse(true, true, false);
+                Input.SetMouseDown(true);
                 Step();
             }
             if (up)
@@ -204,7 +204,6 @@ namespace Host
                 EventSystem.Send<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick(d));
                 EventSystem.Send<IPointerExitHandler>(go, data, (h, d) => h.OnPointerExit(d));
                 Input.PointerOverUI = UnderCanvas(go);
-                Input.SetMouse(false, false, true);
                 Step();
             }
             return "";
@@ -222,7 +221,7 @@ namespace Host
                 Input.AddTouch(new UnityEngine.Touch { fingerId = 0, position = places[k].position, phase = phase });
                 Input.mousePosition = places[k].position;
                 // As on a phone, the first finger also acts as the left mouse button.
-                Input.SetMouse(phase == TouchPhase.Began, phase != TouchPhase.Ended, phase == TouchPhase.Ended);
+                Input.SetMouseDown(phase == TouchPhase.Began);
                 Input.PointerOverUI = places[k].ui;
                 if (path[k]) Input.Pointed.Add(path[k]);
                 Step();

@@ -34,7 +34,6 @@ namespace UnityEngine
             pixels = new Color[width * height];
         }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear;
         public void Apply() { }
 
         public byte[] EncodeToPNG()
@@ -90,7 +89,6 @@ namespace UnityEngine
         public Material(string name) { this.name = name; }
         public void SetFloat(string property, float value) => floats[property] = value;
         public void SetInt(string property, int value) => floats[property] = value;
-        public float GetFloat(string property) => floats.TryGetValue(property, out var v) ? v : 0;
         public void SetColor(string property, Color value) => colors[property] = value;
         public Color GetColor(string property) => colors.TryGetValue(property, out var v) ? v : Color.white;
     }

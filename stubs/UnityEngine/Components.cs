@@ -29,7 +29,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        public Vector3[] points = new Vector3[0];
+        Vector3[] points = new Vector3[0];
         public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         public void SetPositions(Vector3[] positions)
         {
@@ -44,13 +44,12 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public static Camera main
         {
             get
             {
-                foreach (var c in Object.FindObjectsOfType<Camera>()) if (c.CompareTag("MainCamera")) return c;
+                foreach (var c in Object.FindObjectsOfType<Camera>()) if (c.tag == "MainCamera") return c;
                 return null;
             }
         }
@@ -73,19 +72,14 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(p), Vector3.forward);
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public RenderMode renderMode;
     }
 
     public class CanvasGroup : Component
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public class AudioSource : Behaviour
@@ -93,7 +87,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool playOnAwake;
         float started = -1, pausedAt = -1;
         public bool isPlaying => clip != null && started >= 0 && pausedAt < 0 && (loop || Time.unscaledTime - started < clip.length);
         public float time
@@ -110,21 +103,14 @@ namespace UnityEngine
             started += Time.unscaledTime - pausedAt;
             pausedAt = -1;
         }
-        public void PlayOneShot(AudioClip oneShot) { LastOneShot = oneShot; }
-        public void PlayOneShot(AudioClip oneShot, float volumeScale) { LastOneShot = oneShot; }
-        /// <summary>The last clip played as a one-shot (what a listener would have heard).</summary>
-        public AudioClip LastOneShot { get; private set; }
+        public void PlayOneShot(AudioClip oneShot) { }
     }
 
-    public class Animator : Behaviour
-    {
-        public float speed = 1f;
-    }
+    public class Animator : Behaviour { }
 
     public class AnimationState
     {
         public float speed = 1f;
-        public float time;
     }
 
     public class Animation : Behaviour
@@ -137,8 +123,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        bool playing;
+        public void Play() => playing = true;
+        public void Stop() => playing = false;
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public InputButton button;
         public Vector2 position;
-        public int pointerId;
         public GameObject pointerEnter;
         public PointerEventData(EventSystem eventSystem) { }
     }

@@ -25,15 +25,10 @@ namespace UnityEngine
             var m = Messages.Find(GetType(), methodName);
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
-        public void StopCoroutine(Coroutine co) { if (co != null) co.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var co in coroutines) if (co.stack.Count > 0 && co.stack.ToArray()[^1] == routine) co.done = true; }
-        public void StopAllCoroutines() { foreach (var co in coroutines) co.done = true; }
 
         public void Invoke(string methodName, float time) => invokes.Add((methodName, Time.time + time));
         public void CancelInvoke() => invokes.Clear();
         public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.method == methodName);
-        public bool IsInvoking(string methodName) => invokes.Exists(i => i.method == methodName);
-        public bool IsInvoking() => invokes.Count > 0;
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -67,7 +67,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
         public void SendMessage(string methodName) => owner.SendMessage(methodName);
-        public bool CompareTag(string t) => owner.tag == t;
     }
 
     public class Behaviour : Component
@@ -172,7 +171,6 @@ namespace UnityEngine
         {
             foreach (var c in components.OfType<MonoBehaviour>().ToArray()) Messages.Send(c, methodName);
         }
-        public bool CompareTag(string t) => tag == t;
 
         public static GameObject Find(string name)
         {

@@ -36,7 +36,6 @@ namespace UnityEngine
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
             public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
-            public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
         static Store store;
         static string loadedFrom;
@@ -57,14 +56,12 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { DeleteKey(key); Data.ints[key] = value; Save(); }
         public static void SetFloat(string key, float value) { DeleteKey(key); Data.floats[key] = value; Save(); }
-        public static void SetString(string key, string value) { DeleteKey(key); Data.strings[key] = value; Save(); }
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-        public static void DeleteKey(string key)
+        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key);
+        static void DeleteKey(string key)
         {
-            Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key);
+            Data.ints.Remove(key); Data.floats.Remove(key);
         }
         public static void DeleteAll() { store = new Store(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Data));
@@ -82,14 +79,14 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0, Space = 32, Alpha1 = 49, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+        C = 99, F = 102, P = 112, R = 114
     }
 
     public static class Input
     {
         static readonly List<Touch> touches = new List<Touch>();
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        static bool mouseDown, mouseHeld, mouseUp;
+        static bool mouseDown;
         /// <summary>What lies under the pointer this frame (the host's picking), front first.</summary>
         public static readonly List<GameObject> Pointed = new List<GameObject>();
         /// <summary>Whether the pointer is on a UI object this frame.</summary>
@@ -99,20 +96,17 @@ namespace UnityEngine
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int index) => touches[index];
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
-        public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
-        public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
 
         public static void AddTouch(Touch t) => touches.Add(t);
         public static void PressKey(KeyCode key) => keysDown.Add(key);
-        public static void SetMouse(bool down, bool held, bool up) { mouseDown = down; mouseHeld = held; mouseUp = up; }
+        public static void SetMouseDown(bool down) => mouseDown = down;
 
         internal static void EndFrame()
         {
             touches.Clear();
             keysDown.Clear();
-            mouseDown = mouseUp = false;
+            mouseDown = false;
             Pointed.Clear();
             PointerOverUI = false;
         }

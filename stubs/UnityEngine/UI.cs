@@ -19,14 +19,12 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite;
         public Type type;
-        public FillMethod fillMethod = FillMethod.Radial360;
         public int fillOrigin;
         public bool fillClockwise = true;
         float fill = 1f;
-        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp(value, 0, 1); }
         public void SetNativeSize()
         {
             if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
@@ -45,7 +43,6 @@ namespace UnityEngine.UI
     {
         public string text = "";
         public int fontSize = 14;
-        public TextAnchor alignment;
     }
 
     public struct SpriteState
@@ -60,8 +57,6 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public SpriteState spriteState;
-        public Graphic targetGraphic;
-        public Image image => targetGraphic as Image ?? GetComponent<Image>();
         public virtual void OnSelect(BaseEventData eventData) { }
     }
 
@@ -141,7 +136,6 @@ namespace UnityEngine.UI
         public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
@@ -161,8 +155,6 @@ namespace UnityEngine.UI
             }
         }
         public void AddOptions(List<string> names) { foreach (var n in names) options.Add(new OptionData(n)); }
-        public void ClearOptions() { options.Clear(); current = 0; }
-        public void RefreshShownValue() { }
     }
 
     public class ScrollRect : MonoBehaviour
@@ -176,17 +168,13 @@ namespace UnityEngine.UI
     {
         public TextAnchor childAlignment;
     }
-    public class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-    }
+    public class HorizontalOrVerticalLayoutGroup : LayoutGroup { }
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class GridLayoutGroup : LayoutGroup
     {
         public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
         public Corner startCorner;
-        public Vector2 cellSize = new Vector2(100, 100);
     }
 
     public static class LayoutRebuilder
