@@ -111,6 +111,11 @@ namespace Game.Tests
             Assert.Equal("Summer", WeatherManager.Instance.curSeason);
             Assert.Equal("greenSpite", Get<Image>("SideSlot(Clone)#2").sprite.name);
             Assert.True(Active("Indicator/vegefish"));
+            // Winter drops the grass to its poorest manure.
+            Assert.True(Active("Tiles/2,0,Grass/Tile_Status/Tile_Grass_Green"));
+            Do("wait 60");
+            Assert.Equal("Winter", WeatherManager.Instance.curSeason);
+            Assert.True(Active("Tiles/2,0,Grass/Tile_Status/Tile_Grass_Grey"));
         }
 
         [Fact]
