@@ -11,8 +11,8 @@ public class CameraMoveAndZoom : MonoBehaviour
     public static bool isTakingAction;
     public static event Action<float> OnCameraZoom;
 
-    public float minSize = 2f;
-    public float maxSize = 10f;
+    private const float MinSize = 2f;
+    private const float MaxSize = 10f;
 
     private Camera cam;
     private Vector2 lastCenter;
@@ -41,7 +41,7 @@ public class CameraMoveAndZoom : MonoBehaviour
             transform.position += cam.ScreenToWorldPoint(lastCenter) - cam.ScreenToWorldPoint(center);
             if (distance > 0 && lastDistance > 0 && distance != lastDistance)
             {
-                cam.orthographicSize = Mathf.Clamp(cam.orthographicSize * lastDistance / distance, minSize, maxSize);
+                cam.orthographicSize = Mathf.Clamp(cam.orthographicSize * lastDistance / distance, MinSize, MaxSize);
                 OnCameraZoom?.Invoke(cam.orthographicSize);
             }
         }

@@ -145,6 +145,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TwoFingersZoomAndPanTheCameraAndTheMaskFollows()
+        {
+            OpenLevel(1, 1);
+            void Fingers(float left, float right, float y)
+            {
+                Input.AddTouch(new Touch { fingerId = 0, position = new Vector2(left, y), phase = TouchPhase.Moved });
+                Input.AddTouch(new Touch { fingerId = 1, position = new Vector2(right, y), phase = TouchPhase.Moved });
+                Engine.Step(Host.Shell.FrameTime);
+            }
+            Do("wait 9");
+            Fingers(400, 600, 900);
+            Fingers(300, 700, 1000);
+            Assert.Equal(2.5f, Camera.main.orthographicSize, 3);
+            Assert.True(Camera.main.transform.position.y < 0);
+            // Zoomed in to the closest, the tutorial's spotlight grows with it: 0.5 x 2 x 5 / 2.
+            Fingers(100, 900, 1000);
+            Assert.Equal(2f, Camera.main.orthographicSize, 3);
+            Assert.Equal(2.5f, Obj("TutorialMask").transform.localScale.x, 3);
+        }
+
+        [Fact]
         public void TutorialLeadsThroughItsStepsBeforeTheClockStarts()
         {
             OpenLevel(1, 1);
