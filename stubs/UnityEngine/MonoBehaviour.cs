@@ -54,7 +54,6 @@ namespace UnityEngine
     {
         public bool allowSceneActivation = true;
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0.9f;
     }
 
     internal static class Messages

@@ -108,10 +108,6 @@ namespace UnityEngine
             components.Add(new RectTransform { owner = this });
             if (!isAsset) Engine.AddRoot(this);
         }
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (var t in types) AddComponent(t);
-        }
 
         public Transform transform => destroyed ? throw new MissingReferenceException(name) : tf;
         internal Transform tf => (Transform)components[0];

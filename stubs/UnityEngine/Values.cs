@@ -58,13 +58,10 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x, y, z, w;
-        Quaternion(Vector3 euler) { x = euler.x; y = euler.y; z = euler.z; w = 1; }
-        public static Quaternion identity => new Quaternion(Vector3.zero);
-        public static Quaternion Euler(Vector3 e) => new Quaternion(e);
-        public static Quaternion Euler(float x, float y, float z) => new Quaternion(new Vector3(x, y, z));
-        public Vector3 eulerAngles => new Vector3(x, y, z);
-        public static Quaternion operator *(Quaternion a, Quaternion b) => Euler(a.eulerAngles + b.eulerAngles);
+        Vector3 euler;
+        public static Quaternion identity => default;
+        public static Quaternion Euler(Vector3 e) => new Quaternion { euler = e };
+        public Vector3 eulerAngles => euler;
     }
 
     public struct Color
