@@ -154,6 +154,8 @@ namespace Game.Tests
                 Input.AddTouch(new Touch { fingerId = 1, position = new Vector2(right, y), phase = TouchPhase.Moved });
                 Engine.Step(Host.Shell.FrameTime);
             }
+            // The flag is static: a demo played earlier in this test run may have left it set.
+            CameraMoveAndZoom.isTakingAction = false;
             Do("wait 9");
             Fingers(400, 600, 900);
             Fingers(300, 700, 1000);
