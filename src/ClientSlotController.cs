@@ -239,8 +239,9 @@ public class ClientSlotController : MonoBehaviour, IPointerClickHandler
 
     void SendDeliverMessage()
     {
-        // The check uses >= because the counter is raised past the slot count after delivery.
-        if (iAchievedSlot >= singleDemandSlots.Length)
+        // Only a complete card is delivered; the counter is raised past the slot count after
+        // delivery, so it is delivered once.
+        if (iAchievedSlot == singleDemandSlots.Length)
         {
             if (OnDeliveredToClient != null)
             {

@@ -134,6 +134,7 @@ public class TaskPanelController : MonoBehaviour
                 showNext += 1;
                 return;
             }
+            showNext += 1;
         }
 
         Debug.Log("unfinished client:" + numTask);

@@ -56,8 +56,10 @@ public class TimeCounter : MonoBehaviour
         {
             //Time Out
             GameManager.Instance.UpdateFail(FailCondition.TimeOut);
-            // Disabled so the timeout is reported only once.
+            // Disabled so the timeout is reported only once; init is cleared so the clock's rings
+            // stop reading the elapsed time.
             this.enabled = false;
+            init = false;
         }
     }
 

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using MiniJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -138,6 +142,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheDeliverButtonDeliversACardOnce()
+        {
+            OpenLevel(2, 2);
+            Do("wait 4", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 2");
+            Assert.Equal("3", Text(Wheat + "/Num"));
+            Do("click BtnDeliver", "click BtnDeliver", "wait 2");
+            Assert.Equal("2", Text(Wheat + "/Num"));
+        }
+
+        [Fact]
+        public async Task AHiddenCardDeliveredByItselfLetsTheNextWaitingCardShow()
+        {
+            // A level saved by the editor with five customers; the fourth, hidden, wants 2 wheat.
+            var levels = (Dictionary<string, object>)Json.Deserialize(((TextAsset)Resources.Load("Data/levels")).text);
+            var level = (Dictionary<string, object>)levels["c1l3"];
+            level["itemNum"] = new List<object> { 3, 1 };
+            object Client(string item, int num) => new Dictionary<string, object> { ["nameList"] = new List<object> { item }, ["itemNum"] = new List<object> { num } };
+            level["clients"] = new List<object> { Client("chicken", 3), Client("chicken", 3), Client("chicken", 3), Client("wheat", 2), Client("chicken", 3) };
+            File.WriteAllText(Path.Combine(DataDir, "levelsOutput.json"), Json.Serialize(levels));
+
+            OpenLevel(1, 3);
+            Assert.False(Obj("ClientSlot(Clone)#5").activeSelf);
+            // Without the next card found, the game would freeze here.
+            var play = Task.Run(() => Do("wait 4", $"down {Wheat}", "touch 0,0,Grass", "wait 2"));
+            Assert.Same(play, await Task.WhenAny(play, Task.Delay(20000)));
+            await play;
+            Assert.Equal(4, Obj("BuyerDisplayNode").transform.childCount);
+            Assert.True(Obj("ClientSlot(Clone)#4").activeSelf);
+        }
+
+        [Fact]
         public void DeliveryCutShortByLeavingTheLevelDoesNotHauntTheNextPlay()
         {
             OpenLevel(1, 1);
@@ -183,6 +218,16 @@ namespace Game.Tests
             Assert.Equal("Time is out! Level failed!", Text("Question"));
             Do("click \"Back to level select\"", "wait 1.2");
             Assert.Equal("LevelSelect", Scene);
+        }
+
+        [Fact]
+        public void ReplayAfterATimeOutStartsTheLevelAgain()
+        {
+            OpenLevel(2, 2);
+            Do("wait 65", "click Replay", "wait 1.2");
+            Assert.Equal("LEVEL_Combined", Scene);
+            Assert.False(Active("GameOver"));
+            Assert.Equal("3", Text(Wheat + "/Num"));
         }
 
         [Fact]
