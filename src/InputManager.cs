@@ -52,6 +52,8 @@ public class InputManager : MonoBehaviour
         spShadeIndication.sprite = null;
         spCurser.sprite = CurserSprite(_state);
         isDigging = false;
+        ItemDragHandler.currentState = ManipulationState.None;
+        ItemDragHandler.selectedButton = null;
         spriteManager = SpriteManager.Instance;
         textNodificationSequence = DOTween.Sequence();
         curserScalingSequence = DOTween.Sequence();
@@ -117,7 +119,7 @@ public class InputManager : MonoBehaviour
         }
         else if (Input.GetKeyDown(KeyCode.Alpha8))//ManipulationState.clear
         {
-            if (GameObject.Find("BtnClear").GetComponent<Button>().interactable)
+            if (!isDigging && GameObject.Find("BtnClear").GetComponent<Button>().interactable)
             {
                 SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_click);
                 PlayButtonScaling(GameObject.Find("BtnClear"));

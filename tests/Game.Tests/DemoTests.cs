@@ -52,6 +52,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheShovelsHotKeyDuringADigRefusesWithItsMessage()
+        {
+            StartDemo();
+            Do("click Note", "wait 1", "click Note", "wait 1", "down BtnClear", $"touch {Tile(OldTileType.Stone)}", "wait 0.5", "key Alpha8", "wait 0.1");
+            Assert.Equal("Shovel is being used for digging.Cancel first to use.", Text("Notification"));
+        }
+
+        [Fact]
+        public void TheDemoRestartedWithRStartsWithNoToolChosen()
+        {
+            StartDemo();
+            Do("click Note", "wait 1", "click Note", "wait 1", "down BtnGrass", "key R", "wait 0.1", "mouse", "wait 2.2");
+            Assert.Equal(ManipulationState.None, ItemDragHandler.currentState);
+            Do("click Note", "wait 1", "click Note", "wait 1", "touch Cursor");
+        }
+
+        [Fact]
         public void DiggingTheStoneMeetsTheFirstGoalWhoseGainGrowsTheGrid()
         {
             StartDemo();
