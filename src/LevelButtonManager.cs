@@ -97,8 +97,8 @@ public class LevelButtonManager : MonoBehaviour
         Button btnAutoOn = Instantiate(preBtnLevel, transform);
 
         autoHarvestBtnText = btnAutoOn.GetComponentInChildren<Text>();
-        // The label assumes auto-harvest starts off; the text shows the action a click will take.
-        autoHarvestBtnText.text = "Harvest Auto On";
+        // The text shows the action a click will take, whatever the mode is now.
+        autoHarvestBtnText.text = "Harvest Auto " + (!GameManager.Instance.isHarvestButton ? "On" : "Off");
         
         btnAutoOn.onClick.AddListener(OnClickHarvestAuto);
 

@@ -61,6 +61,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void HarvestAutoLabelShowsTheClicksActionAfterALevel()
+        {
+            Open("LevelSelect");
+            Do("click \"Harvest Auto On\"", "click BtnLevel1", "click \"BtnLevel1 - 3\"", "wait 4",
+                "down SideSlot(Clone)#2", "touch 0,0,Grass", "down SideSlot(Clone)#1", "touch 0,0,Grass", "wait 1",
+                "click \"Back to level select\"", "wait 1.2", "click BtnBack");
+            Assert.Equal("LevelSelect", Scene);
+            Assert.True(GameManager.Instance.isHarvestButton);
+            Assert.True(Active("Harvest Auto Off"));
+        }
+
+        [Fact]
         public void ChoosingALevelLoadsItsDataAndTheLevelScene()
         {
             Open("LevelSelect");
