@@ -730,9 +730,8 @@ public class EditorManager : MonoBehaviour {
         float widPos = objPos.z;
         //获取位置索引
         int i, j;
-        // The first three characters of the name are "row,col" from GetName, so this parse assumes
-        // single-digit rows and columns; "12,3,Grass" would give a wrong index.
-        MapManager.TryParseRowAndCol(currentRawTile.name.Substring(0, 3), out i, out j,',');
+        // The name is "row,col,type" from GetName; the part before the last comma is "row,col".
+        MapManager.TryParseRowAndCol(currentRawTile.name.Substring(0, currentRawTile.name.LastIndexOf(',')), out i, out j,',');
 
         if (type == TileType.Rock)
         {
@@ -856,7 +855,7 @@ public class EditorManager : MonoBehaviour {
         textPoo.text = "PooLevel:" + sliderPoo.value / 10.0f;
         currentRawTile.pooLevel = sliderPoo.value / 10.0f;
         int i, j;
-        MapManager.TryParseRowAndCol(currentRawTile.name.Substring(0, 3), out i, out j, ',');
+        MapManager.TryParseRowAndCol(currentRawTile.name.Substring(0, currentRawTile.name.LastIndexOf(',')), out i, out j, ',');
         tileDatas[i, j].pooLevel = currentRawTile.pooLevel;
     }
 

@@ -47,6 +47,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATileInColumnTenIsTheTileChanged()
+        {
+            Open("Editor");
+            for (int c = 3; c < 11; c++) Do("click BtnAddCol");
+            Do("touch 0,10,Grass", "pick TileType 1", "slide PooSlider 4", "click BtnSave");
+            Assert.True(Active("Map/0,10,Pool"));
+            Assert.Equal(new List<object> { 1L, 1L, 1L, 1L, 1L, 1L, 1L, 1L, 1L, 1L, 2L }, ((List<object>)Saved("c1l1")["layout"])[0]);
+            Assert.Equal(new List<object> { 1L, 1L, 1L, 1L, 1L, 1L, 1L, 1L, 1L, 1L, 0.4 }, ((List<object>)Saved("c1l1")["pooLevel"])[0]);
+        }
+
+        [Fact]
         public void ActionsAndResourcesWithTheirTypedAmountsAreSaved()
         {
             Open("Editor");
