@@ -279,9 +279,9 @@ public class ControlManager : MonoBehaviour
             }
 
             bool enter = tileController.OnTouchEnter();
-            // Entering with a unit 2 item may merge this tile into a giant tile; the action is
-            // taken on the giant tile that now lies under the finger, not on the hidden one.
-            if (!tileController.gameObject.activeInHierarchy) return;
+            // Entering with a unit 2 item may merge this tile into a giant tile; no action is
+            // taken on the hidden tile, but it is kept as the last tile so the release resets the touch.
+            if (!tileController.gameObject.activeInHierarchy) { lastTileController = tileController; return; }
             // With multi-select, seed drags on empty tiles only preview. They are applied by
             // ExecutrePreviewTiles or undone on release.
             if (singleSelectDisabled && actionOfBegan == GameAction.Seed && tileController.isEmpty)

@@ -82,6 +82,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMergeTouchsReleaseLeavesNoActionForALaterDig()
+        {
+            OpenLevel(2, 1);
+            Do("wait 3", "click ActionPanel/Shovel", "touch 1,0,Pool", "wait 1", "down SideSlot(Clone)#3", "touch 0,2,Grass", "wait 12");
+            Assert.True(Active("Tiles/0,2;1,2;0,3;1,3"));
+            Assert.True(Active("Tiles/1,0,Grass"));
+            Assert.StartsWith("error", Do("show \"1,0;2,0;1,1;2,1\""));
+        }
+
+        [Fact]
         public void AnimalStarvesAndDiesUnlessFed()
         {
             OpenLevel(1, 2);
