@@ -47,8 +47,8 @@ namespace Game.Tests
             OpenLevel(1, 1);
             Do("wait 3", "down SideSlot(Clone)", "touch 0,0,Grass", "wait 1", "down ActionPanel/Shovel", "touch 0,0,Grass");
             Assert.False(Obj("0,0,Grass/Tile_Item/wheat").activeSelf);
-            // Planting changed the stock, so the first order took two; the shovel gave one back.
-            Assert.Equal("1", Text("SideSlot(Clone)/Num"));
+            // The shovel gave the planted seed back.
+            Assert.Equal("2", Text("SideSlot(Clone)/Num"));
         }
 
         [Fact]
@@ -185,6 +185,10 @@ namespace Game.Tests
                 Obj("TutorialMask").transform.position);
             Do("touch 0,0,Grass", "wait 1");
             Assert.False(Active("TutorialMask"));
+            // The harvested wheat makes client 0 ready, and the hand points at it.
+            Do("wait 10", "touch 0,0,Grass", "wait 0.5");
+            Assert.True(Active("TutorialHand"));
+            Assert.Equal(Obj("ClientSlot(Clone)#1").transform.GetChild(0).position, Obj("TutorialHand").transform.position);
         }
 
         [Fact]

@@ -19,12 +19,12 @@ namespace Game.Tests
             Assert.Equal("LEVEL_Combined", Scene);
             Assert.True(Active("Tiles/0,2,Grass"));
             Assert.True(Active("Tiles/1,1,Rock/Tile_Item/rock"));
-            Assert.Equal("3", Text(Wheat + "/Num"));
+            Assert.Equal("2", Text(Wheat + "/Num"));
             Assert.True(Active("ActionPanel/Shovel"));
             Assert.False(Active("ActionPanel/Harvest"));
             Assert.Equal(2, Obj("BuyerDisplayNode").transform.childCount);
             Do("wait 3");
-            Assert.Equal("3 / 3", Text("ClientSlot(Clone)#2/Orders/DemandSlot(Clone)/Num"));
+            Assert.Equal("2 / 3", Text("ClientSlot(Clone)#2/Orders/DemandSlot(Clone)/Num"));
             // The clock starts after the cards' wait: 2.5 s a card and 1.5 s an order.
             Do("wait 3");
             Assert.False(TimeCounter.init);
@@ -49,11 +49,11 @@ namespace Game.Tests
             Do("wait 3", $"down {Wheat}", "touch 1,1,Rock");
             Assert.False(Obj("1,1,Rock/Tile_Item/wheat").activeSelf);
             Assert.Equal("Cannot  plant Wheat here", Text("TipText"));
-            Assert.Equal("3", Text(Wheat + "/Num"));
+            Assert.Equal("2", Text(Wheat + "/Num"));
 
             Do("touch 0,0,Grass");
             Assert.True(Active("0,0,Grass/Tile_Item/wheat/prefabs/seed"));
-            Assert.Equal("2", Text(Wheat + "/Num"));
+            Assert.Equal("1", Text(Wheat + "/Num"));
         }
 
         [Fact]
@@ -63,10 +63,9 @@ namespace Game.Tests
             Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11");
             Assert.True(Active("0,0,Grass/Tile_Item/wheat/prefabs/grown"));
             Assert.True(Active("0,0,Grass/Tile_Item/wheat/StatusIcons(Clone)/ready"));
-            // The first order (2 wheat) took the stock when planting changed it; harvesting adds one.
-            Assert.Equal("0", Text(Wheat + "/Num"));
-            Do("touch 0,0,Grass");
             Assert.Equal("1", Text(Wheat + "/Num"));
+            Do("touch 0,0,Grass");
+            Assert.Equal("2", Text(Wheat + "/Num"));
             Assert.True(Active("0,0,Grass/Tile_Item/wheat/prefabs/seed"));
         }
 
@@ -76,9 +75,9 @@ namespace Game.Tests
             Open("LevelSelect");
             Do("click \"Harvest Auto On\"", "click BtnLevel1", "click \"BtnLevel1 - 1\"", "wait 1.2");
             Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass");
-            Assert.Equal("0", Text(Wheat + "/Num"));
-            Do("down ActionPanel/Harvest", "touch 0,0,Grass");
             Assert.Equal("1", Text(Wheat + "/Num"));
+            Do("down ActionPanel/Harvest", "touch 0,0,Grass");
+            Assert.Equal("2", Text(Wheat + "/Num"));
         }
 
         [Fact]
@@ -186,8 +185,8 @@ namespace Game.Tests
         public void DeliveryCutShortByLeavingTheLevelDoesNotHauntTheNextPlay()
         {
             OpenLevel(1, 1);
-            Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 1.1", "click Editor", "click BtnSaveAndPlay");
-            Do("wait 0.2", "wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 2");
+            Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 1.1", "click Editor", "click BtnSaveAndPlay");
+            Do("wait 0.2", "wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 2");
             Assert.Equal(1, Obj("BuyerDisplayNode").transform.childCount);
         }
 
@@ -196,7 +195,7 @@ namespace Game.Tests
         {
             OpenLevel(1, 1);
             Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass",
-               $"down {Wheat}", "touch 0,1,Grass", "wait 11", "touch 0,0,Grass", "touch 0,1,Grass", "wait 11", "touch 0,0,Grass", "wait 3");
+               "wait 11", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 3");
             Assert.Equal("Level 1-1 passed!", Text("Question"));
             Do("click \"Next level\"", "wait 1.2");
             Assert.Equal("1-2", GameManager.Instance.currentLevelNo);
