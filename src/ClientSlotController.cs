@@ -93,9 +93,9 @@ public class ClientSlotController : MonoBehaviour, IPointerClickHandler
         singleDemandSlots = new SingleDemandSlotController[demandNum];
 
         textName.text = GetRandomName();
-        // Random.Range with int arguments excludes the upper bound, so the last profile is never
-        // chosen. GetRandomName has the same rule for names.
-        int profileIndex = UnityEngine.Random.Range(0, profiles.Length - 1);
+        // Random.Range with int arguments excludes the upper bound, so the count itself is passed
+        // to let the last profile be chosen. GetRandomName has the same rule for names.
+        int profileIndex = UnityEngine.Random.Range(0, profiles.Length);
         imgProfile.sprite = profiles[profileIndex];
 
         float clientWidth = taskPanelController.clientPanelWidth;
@@ -147,12 +147,12 @@ public class ClientSlotController : MonoBehaviour, IPointerClickHandler
 
     string GetRandomName()
     {
-        return names[Random.Range(0, names.Length - 1)];
+        return names[Random.Range(0, names.Length)];
     }
 
     Sprite GetRandomProfile()
     {
-        int pick = Random.Range(0, profiles.Length - 1);
+        int pick = Random.Range(0, profiles.Length);
         return profiles[pick];
     }
 

@@ -516,9 +516,9 @@ public class ControlManager : MonoBehaviour
     private void UpdateActionInfo(GameAction actionName, Sprite sprite, int pooNum)
     {
         currentActionName = actionName;
-        // Any action change drops the held item, but marks it as not empty.
+        // Any action change drops the held item, leaving an empty one.
         currentItem = new Item();
-        currentItem.isEmpty = false;
+        currentItem.isEmpty = true;
 
         switch (actionName)
         {

@@ -210,8 +210,8 @@ public class DigitsManager : MonoBehaviour
 
         season = Season.Spring;
         seasonTimer = 1.0f;
-        // The ratio drops by 0.2 per season index. It is set only here at start and not when the
-        // season turns in Update.
+        // The ratio drops by 0.2 per season index; it is set again each time the season turns in
+        // Update.
         TileSimple.growingRatio = 1 - (int)season * .2f;
         UpdateSeasonImage();
     }
@@ -538,6 +538,7 @@ public class DigitsManager : MonoBehaviour
             seasonTimer = 1.0f;
             season = (Season) ((int) season + 1);
             if ((int) season > 3) season = Season.Spring;
+            TileSimple.growingRatio = 1 - (int)season * .2f;
             UpdateSeasonImage();
         }
         UpdateSeasonFillAmount();

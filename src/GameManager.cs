@@ -284,9 +284,10 @@ public class GameManager : MonoBehaviour
                                 Debug.Log(itemName + " is used up, but " + productItemName + " are enough to deliver");
                                 return; //A produced item is sufficient for delivery
                             }
-
-                            UpdateFail(FailCondition.NoResources);//Not all of it was obtained
                         }
+
+                        UpdateFail(FailCondition.NoResources);//Not all of it was obtained
+                        return;
                     }
                 }
             }

@@ -14,8 +14,8 @@ public class ShovelDisplay : MonoBehaviour
         loadingImg = transform.Find("Loading").GetComponent<Image>();
         ShovelManager.BeginningShovel += ShowLoadingImg;
         ShovelManager.EndingShovel += StopLoadingImg;
-        // Pausing is bound to StopLoadingImg, which clears the fill and re-enables the action.
-        ShovelManager.PausingShovel += StopLoadingImg;
+        // A paused dig keeps its fill and the action stays locked until it resumes or ends.
+        ShovelManager.PausingShovel += PauseLoadingImg;
         ShovelManager.ResumingShovel += ResumeLoadingImg;
 
         actionSlotController = GetComponent<ActionSlotController>();
@@ -23,7 +23,7 @@ public class ShovelDisplay : MonoBehaviour
 
     private void OnDestroy()
     {
-        ShovelManager.PausingShovel -= StopLoadingImg;
+        ShovelManager.PausingShovel -= PauseLoadingImg;
         ShovelManager.BeginningShovel -= ShowLoadingImg;
         ShovelManager.EndingShovel -= StopLoadingImg;
         ShovelManager.ResumingShovel -= ResumeLoadingImg;
@@ -49,6 +49,8 @@ public class ShovelDisplay : MonoBehaviour
         Debug.Log("cancel shovel:"+transform.parent.parent.name);
         loadingImg.fillAmount = 0f;
         actionSlotController.ActionDisabled = false;
+        // A dig stopped while paused leaves the pause with it.
+        isPaused = false;
     }
 
     void PauseLoadingImg()

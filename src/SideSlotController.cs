@@ -72,7 +72,7 @@ public class SideSlotController : MonoBehaviour, IPointerDownHandler, IPointerEn
         ControlManager.OnItemSelected += CheckItemSelect;
         ControlManager.OnActionSelected += ActionUpdate;
         ControlManager.OnItemNumAdjust += AdjustItemNum;
-        WeatherManager.OnSeasonChange += OnSeansonChangeSetBgSprite;
+        WeatherManager.OnSeasonChange += CheckSeason;
         flyingSequences = new List<Sequence>();
     }
 
@@ -83,7 +83,7 @@ public class SideSlotController : MonoBehaviour, IPointerDownHandler, IPointerEn
         ControlManager.OnItemSelected -= CheckItemSelect;
         ControlManager.OnActionSelected -= ActionUpdate;
         ControlManager.OnItemNumAdjust -= AdjustItemNum;
-        WeatherManager.OnSeasonChange -= OnSeansonChangeSetBgSprite;
+        WeatherManager.OnSeasonChange -= CheckSeason;
         foreach(Sequence sequence in flyingSequences)
         {
             sequence.Kill();
@@ -374,6 +374,12 @@ public class SideSlotController : MonoBehaviour, IPointerDownHandler, IPointerEn
     }
     private void CheckSeason(int curSeason)
     {
+        // A disabled item stays gray whatever the season.
+        if (itemDisabled)
+        {
+            iconBg.sprite = graySprite;
+            return;
+        }
         // "poo" always keeps the normal background whatever the season.
         if(string.Equals(itemName, "poo"))
         {   

@@ -120,6 +120,8 @@ public class SingleDemandSlotController : MonoBehaviour
             {
                 aniSequence.Append(textNum.DOFade(0.0f, curDuration).From());
             }
+            // An amount already held counts at once, without waiting for the next change.
+            CheckAchieved(itemName, GameManager.Instance.GetItemNumByName(itemName));
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ public class WeatherManager : MonoBehaviour
     /// </summary>
     public int getCurrentSeason()
     {
-        if (seasons != null)
+        if (seasons != null && seasons.Length > 0)
         {
             return (int)(seasons[currentIndex]);
         }
@@ -108,7 +108,7 @@ public class WeatherManager : MonoBehaviour
         // only after the split exists.
         DistributeSeasonToClock();
         seasonTimer = 0;
-        curSeason = CastIntSeasonToString(currentIndex);
+        curSeason = seasons.Length == 0 ? "" : CastIntSeasonToString(currentIndex);
 
         foreach (var weatherDisplay in FindObjectsOfType<WeatherDisplay>())
         {
@@ -146,11 +146,16 @@ public class WeatherManager : MonoBehaviour
     /// <summary>
     /// Cuts timeLimit into three equal segments and walks the durations, wrapping round the season
     /// list, until all three are filled. Example: limit 90, durations {20, 50}: segment 0 gets {s0
-    /// 0.67, s1 1}, segment 1 gets {s1 1}, segment 2 gets {s1 0.33, s0 1}.
+    /// 0.67, s1 1}, segment 1 gets {s1 1}, segment 2 gets {s1 0.33, s0 1}. Without seasons the
+    /// segments stay empty.
     /// </summary>
     void DistributeSeasonToClock()
     {
         seasonDisplay = new SeasonDisplay[3][];
+        if (seasons.Length == 0)
+        {
+            return;
+        }
         float timeStage = 0;
         int index = 0;
 
@@ -258,9 +263,9 @@ public class WeatherManager : MonoBehaviour
 
             Debug.Log("current season: " + currentIndex);
 
+            curSeason = CastIntSeasonToString(currentIndex);
             if (OnSeasonChange != null)
             {
-                curSeason = CastIntSeasonToString(currentIndex);
                 OnSeasonChange((int)seasons[currentIndex]);
                 Debug.Log("WeatherManager: current season is " + CastIntSeasonToString(currentIndex));
             }

@@ -137,6 +137,7 @@ namespace Game.Tests
             var date = Text("DateText");
             Do("wait 61");
             Assert.Equal("Summer", Get<Image>("CurrentSeason").sprite.name);
+            Assert.Equal(0.8f, TileSimple.growingRatio, 3);
             Assert.NotEqual(date, Text("DateText"));
             Do("key Space", "wait 0.5");
             Assert.True(Digits.isGamePause);

@@ -21,7 +21,7 @@ namespace Game.Tests
             Assert.True(Active("Map/2,0,Rock"));
             Assert.True(Get<Toggle>("Resources/cow").isOn);
             Assert.Equal("6", Get<InputField>("wheat/Amount").text);
-            Assert.Equal("chicken:1", Text("ClientRoot/1/list/chicken"));
+            Assert.Equal("chicken:2", Text("ClientRoot/1/list/chicken"));
             Assert.Equal("300", Get<InputField>("TimeLimit").text);
             Assert.Equal("Chapter:1   Level:2", Text("LevelText/Text"));
         }

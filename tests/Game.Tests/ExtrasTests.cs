@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+using MiniJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -33,6 +36,7 @@ namespace Game.Tests
             Do("wait 3", "down ActionPanel/Shovel", "touch 0,0,Grass", "wait 2", "touch 0,0,Grass");
             Assert.True(PauseHandler.IsGamePause);
             Assert.True(Active("CancelDig"));
+            Assert.True(Get<ActionSlotController>("ActionPanel/Shovel").ActionDisabled);
             Do("click BtnNo");
             Assert.False(PauseHandler.IsGamePause);
             Assert.True(ShovelManager.Instance.isUsing);
@@ -119,6 +123,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelWithNoSeasonsRunsItsClockAndSlots()
+        {
+            var levels = (Dictionary<string, object>)Json.Deserialize(((TextAsset)Resources.Load("Data/levels")).text);
+            var level = (Dictionary<string, object>)levels["c1l3"];
+            level["seasons"] = new List<object>();
+            level["durations"] = new List<object>();
+            File.WriteAllText(Path.Combine(DataDir, "levelsOutput.json"), Json.Serialize(levels));
+            OpenLevel(1, 3);
+            Do("wait 3", "down SideSlot(Clone)#1", "touch 0,0,Grass", "wait 5");
+            Assert.Equal("0", Text("SideSlot(Clone)#1/Num"));
+            Assert.InRange(Get<Image>("Clock/Ring3").fillAmount, 0.9f, 0.99f);
+        }
+
+        [Fact]
         public void HandChoiceMirrorsThePanelsAndIsRemembered()
         {
             OpenLevel(1, 1);
@@ -185,8 +203,10 @@ namespace Game.Tests
                 Obj("TutorialMask").transform.position);
             Do("touch 0,0,Grass", "wait 1");
             Assert.False(Active("TutorialMask"));
-            // The harvested wheat makes client 0 ready, and the hand points at it.
+            // The second harvest makes client 0 ready, and the hand points at it.
             Do("wait 10", "touch 0,0,Grass", "wait 0.5");
+            Assert.False(Active("TutorialHand"));
+            Do("wait 11", "touch 0,0,Grass", "wait 0.5");
             Assert.True(Active("TutorialHand"));
             Assert.Equal(Obj("ClientSlot(Clone)#1").transform.GetChild(0).position, Obj("TutorialHand").transform.position);
         }

@@ -81,6 +81,15 @@ namespace Game.Tests
             gm.UpdateTaskItemNumDic("milk", 1);
             gm.DetermineWhetherResourcesAreUsedUp("milk");
             Assert.Equal(new[] { FailCondition.NoResources }, fails);
+
+            // An animal of two products: the first is short of its goal, the second has enough.
+            Resources.Register("Data/Items/goat", new TextAsset("{\"name\":\"goat\",\"product\":[\"wool\",\"milk\"]}"));
+            fails.Clear();
+            gm = NewManager(("goat", 0), ("wool", 0), ("milk", 1));
+            gm.UpdateTaskItemNumDic("wool", 1);
+            gm.UpdateTaskItemNumDic("milk", 1);
+            gm.DetermineWhetherResourcesAreUsedUp("goat");
+            Assert.Empty(fails);
         }
     }
 }

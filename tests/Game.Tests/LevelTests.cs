@@ -154,7 +154,10 @@ namespace Game.Tests
         public void TheDeliverButtonDeliversACardOnce()
         {
             OpenLevel(2, 2);
-            Do("wait 4", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 2");
+            // The 3 wheat held already cover the order of 1.
+            Do("wait 4");
+            Assert.True(Active("BtnDeliver"));
+            Do($"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 2");
             Assert.Equal("3", Text(Wheat + "/Num"));
             Do("click BtnDeliver", "click BtnDeliver", "wait 2");
             Assert.Equal("2", Text(Wheat + "/Num"));
@@ -185,8 +188,8 @@ namespace Game.Tests
         public void DeliveryCutShortByLeavingTheLevelDoesNotHauntTheNextPlay()
         {
             OpenLevel(1, 1);
-            Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 1.1", "click Editor", "click BtnSaveAndPlay");
-            Do("wait 0.2", "wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 2");
+            Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 1.1", "click Editor", "click BtnSaveAndPlay");
+            Do("wait 0.2", "wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 2");
             Assert.Equal(1, Obj("BuyerDisplayNode").transform.childCount);
         }
 
@@ -195,7 +198,7 @@ namespace Game.Tests
         {
             OpenLevel(1, 1);
             Do("wait 3", $"down {Wheat}", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass",
-               "wait 11", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 3");
+               "wait 11", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 11", "touch 0,0,Grass", "wait 3");
             Assert.Equal("Level 1-1 passed!", Text("Question"));
             Do("click \"Next level\"", "wait 1.2");
             Assert.Equal("1-2", GameManager.Instance.currentLevelNo);
