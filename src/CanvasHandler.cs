@@ -58,9 +58,7 @@ public class CanvasHandler : MonoBehaviour
 
                 if (OnCanvasDirectionChange != null)
                 {
-                    // This event passes the negation of isLandScape, so it receives false here,
-                    // the same value the portrait branch sends.
-                    OnCanvasDirectionChange(!isLandScape);
+                    OnCanvasDirectionChange(isLandScape);
                 }
             }
         }

@@ -113,9 +113,12 @@ public class EditorManager : MonoBehaviour {
     /// <param name="str"></param>
     public void OnTimelimitChange(string str)
     {
-        // Convert.ToInt32 throws on empty or non-integer text, so fractional time limits cannot be
-        // entered.
-        timeLimit = Convert.ToInt32(str);
+        // An empty field keeps the time limit; a fraction is kept as typed.
+        if (string.IsNullOrEmpty(str))
+        {
+            return;
+        }
+        timeLimit = Convert.ToSingle(str);
     }
 
     public void OnSeasonsChange(string str)
@@ -359,6 +362,11 @@ public class EditorManager : MonoBehaviour {
     {
         Transform itemList = clientpanels[i].transform.Find("list");
         int childCount = itemList.childCount;
+        // A client without orders has nothing to delete.
+        if (childCount == 0)
+        {
+            return;
+        }
         // Removes only the last row in the list, by name; the dictionary entry and the UI row
         // share the item name as their key.
         String key = itemList.GetChild(childCount - 1).name;

@@ -209,7 +209,7 @@ public class LevelButtonManager : MonoBehaviour
 
         GetLevelNumberInAllLevelsByChapterAndLevel(lastChapterSelected, lastLevelSelected);
 
-        if(lastChapterSelected == j) scrollRect.verticalNormalizedPosition = 1.0f - ((Mathf.Clamp(lastLevelSelected,8, lastLevelPosition-10)-8)/(lastLevelPosition-18));
+        if(lastChapterSelected == j) scrollRect.verticalNormalizedPosition = 1.0f - ((Mathf.Clamp(lastLevelSelected,8, lastLevelPosition-10)-8)/Mathf.Max(1, lastLevelPosition-18));
     }
 
     private void DeleteAllLevelButtons()

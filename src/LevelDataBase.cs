@@ -260,9 +260,8 @@ public class LevelDataBase : MonoBehaviour
         data.listAction = ParseStringArray((List<object>)dicLevel["listAction"]);
         data.listResource = ParseResource((List<object>)dicLevel["listContent"], (List<object>)dicLevel["itemNum"]);
         data.clients = ParseClientData((List<object>)dicLevel["clients"]);
-        // timeLimit must be a JSON integer; a value with a fraction deserialises as double and
-        // this cast throws.
-        data.timeLimit = (long)dicLevel["timeLimit"];
+        // timeLimit may be a JSON integer (long) or have a fraction (double).
+        data.timeLimit = Convert.ToSingle(dicLevel["timeLimit"]);
         // seasons and durations are optional and fall back to a single default season.
         List<object> seasonList = dicLevel.ContainsKey("seasons") ? (List<object>)dicLevel["seasons"] : null;
         List<object> durationList = dicLevel.ContainsKey("durations")? (List<object>)dicLevel["durations"]:null;
@@ -487,8 +486,8 @@ public class LevelDataBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts level times the number of earlier chapters to form "level" plus that count; chapter 0
-    /// always gives "level0".
+    /// Counts the levels of the earlier chapters plus the level within its own chapter to form
+    /// "level" plus that count; for example chapter 1 level 1 after a chapter of 3 gives "level4".
     /// </summary>
     public static string GetLevelName(int chapter, int level)
     {
@@ -498,14 +497,14 @@ public class LevelDataBase : MonoBehaviour
         {
             return null;
         }
-        for (int i = 0; i < chapter; i++)
+        for (int i = 0; i <= chapter; i++)
         {
             int numLevel = LevelDataBase.gameData.chapters.chapterDataArray[i].levelIds.Length;
-            if (level >= numLevel)
+            if (i == chapter && level >= numLevel)
             {
                 return null;
             }
-            for (int j = 0; j < level; j++)
+            for (int j = 0; j < (i == chapter ? level : numLevel); j++)
             {
                 levelIndex += 1;
             }

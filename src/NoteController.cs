@@ -43,6 +43,7 @@ public class NoteController : MonoBehaviour, IPointerDownHandler {
         isInit = false;
         imgCrop.sprite = spCrop;
         imgCrop.SetNativeSize();
+        imgArea.gameObject.SetActive(isArea);
         /*
          * Unlock 後的界面裡面有顯示目標農作物
          * 顯示 5/20 之類的數字
@@ -157,10 +158,6 @@ public class NoteController : MonoBehaviour, IPointerDownHandler {
 
     //點數字解釋來到這，進入點數字後關掉解釋
     public void OnPointerDown(PointerEventData eventData) {
-        // A failed note is never dismissed by clicking.
-        if (isFail) {
-            return;
-        }
         if (isInit) {
             isInit = false;
             SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_task_scroll_down);
@@ -169,7 +166,7 @@ public class NoteController : MonoBehaviour, IPointerDownHandler {
             // shows.
             GetComponent<Image>().DOFade(0f, 0.5f).OnComplete(() => {
 
-                // isFail is always false here because of the return at the top.
+                // A click on the failure note restarts from scene 0, as the R key does.
                 if (isFail)
                 {
                     SceneManager.LoadScene(0);
@@ -177,11 +174,9 @@ public class NoteController : MonoBehaviour, IPointerDownHandler {
                 }
 
                 if (isGoal) {
-                    // Only a left click moves on to the next goal; other buttons just close the
-                    // note.
-                    if (eventData.button == PointerEventData.InputButton.Left) {
-                        digitsManager.initNextGoal();
-                    }
+                    // Any button moves on to the next goal, since the closed note can't be
+                    // opened again.
+                    digitsManager.initNextGoal();
                 } else {
                     // An empty count means the note had no current number, so the shovel digit
                     // shows instead of the gains.

@@ -51,6 +51,8 @@ public class PauseDisplay : MonoBehaviour
             {
                 go_musicPanel.SetActive(false);
                 btnPause.interactable = false;
+                // Once the other pause ends the button pauses again.
+                btnPause.onClick.AddListener(OnPauseButtonClick);
             }
         }
         else //if not pause, show pause button

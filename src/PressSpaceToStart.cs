@@ -9,8 +9,8 @@ public class PressSpaceToStart : MonoBehaviour {
 	void Start () {
 	}
 	void Update () {
-        // Any left click starts the fade, and each further click starts another fade tween.
-        if (Input.GetMouseButtonDown(0)) {
+        // A left click starts the fade; further clicks during it start no other.
+        if (Input.GetMouseButtonDown(0) && !DOTween.IsTweening(imgMask)) {
             imgMask.DOFade(1, 1).OnComplete(OnCompleteFadeIn);
         }
     }

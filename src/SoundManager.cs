@@ -108,6 +108,7 @@ public class SoundManager : MonoBehaviour {
 
 	private bool sfxOverride = false;
 	[SerializeField] private AudioClip overrideClip;
+	private Coroutine overrideCooldown;
 
     #endregion
 
@@ -532,13 +533,14 @@ public class SoundManager : MonoBehaviour {
 		// The override clip bypasses the buffer and override checks and plays over whatever is
 		// already sounding.
 		efxSources[0].PlayOneShot(clip);
-		StartCoroutine(OverrideClipCooldown());
+		// A second override restarts the cooldown for its own clip.
+		if (overrideCooldown != null) StopCoroutine(overrideCooldown);
+		overrideCooldown = StartCoroutine(OverrideClipCooldown());
 	}
 	IEnumerator OverrideClipCooldown() {
 		float timer = 0;
 		// The override lasts exactly the clip's length in scaled time, counted frame by frame. A
-		// clip of 2.4 seconds at 60 fps holds for about 144 frames. A second SFXOverride replaces
-		// overrideClip, and the first coroutine then clears the flag when its loop ends.
+		// clip of 2.4 seconds at 60 fps holds for about 144 frames.
 		while(timer < overrideClip.length) {
 			timer += Time.deltaTime;
 			yield return null;

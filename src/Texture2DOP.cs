@@ -46,7 +46,6 @@ public class Texture2DOP : MonoBehaviour
         texture = new Texture2D(GetComponent<RawImage>().texture.width, GetComponent<RawImage>().texture.height, TextureFormat.RGBA32, false);
         // Pixels are written into the RawImage's own texture, which must be a readable Texture2D.
         texture = GetComponent<RawImage>().texture as Texture2D;
-        texture.Apply();
         newColor = new Color(0.5f, 0.5f, 0.5f, 0);
         int centerY = texture.height / 2;
         int centerX = texture.width / 2;
@@ -85,7 +84,8 @@ public class Texture2DOP : MonoBehaviour
                 }
             }
         }
-
+        // The written pixels reach the GPU only when applied after them.
+        texture.Apply();
     }
 
     /// <summary>

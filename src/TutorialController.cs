@@ -133,6 +133,9 @@ public class TutorialController : MonoBehaviour
         //stop tutorial
         if (!tutorialDic.TryGetValue(GameManager.Instance.currentLevelId, out UISlot[] slots))
         {
+            // A sequence left from an earlier level is dropped, so the step HideMask schedules
+            // finds nothing to run.
+            currentLevelSequance = new UISlot[] { };
             HideMask(0, 0f);
             Debug.Log("No tutorial, will start timer in " + GetWaitTime() + "s");
             // Without a tutorial the timer still waits the same time as the task preview, letting
@@ -606,6 +609,11 @@ public class TutorialController : MonoBehaviour
 
     public void ChangeMaskDir()
     {
+        // Past the last step the finished tutorial has no slot, and its mask stays hidden.
+        if (tutorialStep >= currentLevelSequance.Length)
+        {
+            return;
+        }
         MaskTransform = uIElementsFinder.GetUISlot(UIElementsType.MaskImage, "");
         if (tutorialStep >= 0 && tutorialStep < currentLevelSequance.Length)
         {
@@ -850,6 +858,8 @@ public class TutorialController : MonoBehaviour
                     Debug.Log("please feed " + itemName);
                     currentKey = eatItem; 
                     // The key now holds the food name, which OnSelectEatItem compares against.
+                    // A handler left from an earlier starve is dropped first, so it runs once.
+                    ControlManager.OnItemSelected -= OnSelectEatItem;
                     ControlManager.OnItemSelected += OnSelectEatItem;
                     var t = uIElementsFinder.GetUISlot(UIElementsType.SeedPanel, eatItem).position;
                     HandAnimation(t);

@@ -26,6 +26,8 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
 
+        public void StopCoroutine(Coroutine routine) => routine.done = true;
+
         public void Invoke(string methodName, float time) => invokes.Add((methodName, Time.time + time));
         public void CancelInvoke() => invokes.Clear();
         public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.method == methodName);

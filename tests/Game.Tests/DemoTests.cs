@@ -147,17 +147,30 @@ namespace Game.Tests
             Assert.Equal(0f, Get<Image>("WhiteMask").color.a);
         }
 
-        [Fact]
-        public void LosingTheLastFishShowsTheFailNoteAndRRestarts()
+        void LoseTheLastFish()
         {
             ToSecondGoal();
             Do("down BtnFishSeed", $"touch {Tile(OldTileType.Pool)}", "wait 30");
             Assert.StartsWith("Oh No! You ran out", Text("Note/Paper/Desc"));
             Assert.True(Digits.isGamePause);
+        }
+
+        [Fact]
+        public void LosingTheLastFishShowsTheFailNoteAndRRestarts()
+        {
+            LoseTheLastFish();
             Do("key R", "wait 0.1");
             Assert.Equal("Title", Scene);
             Do("mouse", "wait 2.2");
             Assert.Equal("Dig the stone: make 4 plots of ground.", Text("Note/Paper/Desc"));
+        }
+
+        [Fact]
+        public void AClickOnTheFailNoteRestartsToo()
+        {
+            LoseTheLastFish();
+            Do("click Note", "wait 1");
+            Assert.Equal("Title", Scene);
         }
     }
 }

@@ -153,13 +153,21 @@ namespace Game.Tests
         public void TurningTheScreenSwitchesCanvasesAndFitsTheCamera()
         {
             OpenLevel(1, 2);
-            Do("orient landscape");
-            Assert.True(Active("CanvasLandscape"));
-            Assert.False(Active("CanvasPortrait"));
-            Assert.Equal(2.5f, Camera.main.orthographicSize);
-            Do("orient portrait");
-            Assert.True(Active("CanvasPortrait"));
-            Assert.Equal(4f, Camera.main.orthographicSize);
+            var told = new List<bool>();
+            CanvasHandler.CanvasDirectionChange tell = told.Add;
+            CanvasHandler.OnCanvasDirectionChange += tell;
+            try
+            {
+                Do("orient landscape");
+                Assert.True(Active("CanvasLandscape"));
+                Assert.False(Active("CanvasPortrait"));
+                Assert.Equal(2.5f, Camera.main.orthographicSize);
+                Do("orient portrait");
+                Assert.True(Active("CanvasPortrait"));
+                Assert.Equal(4f, Camera.main.orthographicSize);
+                Assert.Equal(new[] { true, false }, told);
+            }
+            finally { CanvasHandler.OnCanvasDirectionChange -= tell; }
         }
 
         [Fact]
@@ -209,6 +217,8 @@ namespace Game.Tests
             Do("wait 11", "touch 0,0,Grass", "wait 0.5");
             Assert.True(Active("TutorialHand"));
             Assert.Equal(Obj("ClientSlot(Clone)#1").transform.GetChild(0).position, Obj("TutorialHand").transform.position);
+            // Turning the screen after the last step leaves the finished tutorial alone.
+            Do("wait 2", "orient landscape", "wait 1", "orient portrait");
         }
 
         [Fact]

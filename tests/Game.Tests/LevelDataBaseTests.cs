@@ -56,6 +56,7 @@ namespace Game.Tests
             Assert.False(LevelDataBase.isVaildLevelNo(-1, 0));
             Assert.Equal("l2", LevelDataBase.getLevelID(0, 1));
             Assert.Equal("", LevelDataBase.getLevelID(0, 5));
+            Assert.Equal("level1", LevelDataBase.GetLevelName(0, 1));
         }
 
         [Fact]
