@@ -135,11 +135,8 @@ public class ItemController : MonoBehaviour
             if (currentPlayingItem)
             {
                 currentPlayingItem.DOPause();
+                currentPlayingItem.transform.localScale= Vector3.one;
             }
-
-            // This runs even when currentPlayingItem is null, so "poo" must only be sent after a
-            // stage has been shown.
-            currentPlayingItem.transform.localScale= Vector3.one;
         }
         
         if (statusName == "normal")
@@ -358,6 +355,12 @@ public class ItemController : MonoBehaviour
     /// </summary>
     public void ItemDie()
     {
+        // The stage left behind stops its bounce and red flash, so it is clean when reused.
+        CancelBeforeDie();
+        if (currentPlayingItem)
+        {
+            currentPlayingItem.DOKill();
+        }
         foreach (Transform tf in prefabList)
         {
             if (tf.name == "die")

@@ -275,9 +275,13 @@ public class MapManager : MonoBehaviour
                 prefab = grassTile2;
                 break;
 
-            // Only Grass has a giant prefab; other types return after the source tiles are already
-            // hidden.
+            // Only Grass has a giant prefab; for other types the source tiles are shown again.
             default:
+                foreach (var item in currentTiles)
+                {
+                    item.enabled = true;
+                    item.gameObject.SetActive(true);
+                }
                 return;
         }
 
@@ -337,7 +341,7 @@ public class MapManager : MonoBehaviour
 
             // A disabled controller marks a tile already merged into a giant tile, so it cannot
             // join a second merge.
-            if (!neighbourTile.enabled || type != neighbourTile.GetTileType || !neighbourTile.isEmpty)
+            if (!neighbourTile.enabled || type != neighbourTile.GetTileType || !neighbourTile.isEmpty || neighbourTile.PooLevel < minPooLevel)
             {
                 satisfied = false;
                 Debug.Log("check tile:" + thisRow + "," + thisCol + ": type wrong");

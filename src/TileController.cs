@@ -295,6 +295,7 @@ public class TileController : MonoBehaviour {
         AudioSource[] sources = itemTransforms.GetComponentsInChildren<AudioSource>(true);
         SoundManager.Instance.RemoveFromSoundList(sources);
         WeatherManager.OnSeasonChange -= SeasonChangeGrowthBuff;
+        TutorialController.OnSelectedWheat -= OnWheatSelected;
     }
     public void randomPooLevel(float min,float max)
     {
@@ -1168,6 +1169,11 @@ public class TileController : MonoBehaviour {
                     // categories.
                     if (item.itemCategory[0].Equals(ItemCategory.Fertilizer.ToString()))
                     {
+                        // A preview has no model to show and changes nothing.
+                        if (isPreview)
+                        {
+                            return;
+                        }
                         SoundManager.Instance.PlayFertilize();
                         pooLevel += pooIncrement;
                         pooLevel = Mathf.Min(pooLevel, GetMaxPooLevelBySeason());
@@ -1243,7 +1249,7 @@ public class TileController : MonoBehaviour {
                             }
                         }
                     }
-                    else if (currentItemStage != ItemStage.Die)
+                    else if (currentItemStage != ItemStage.Die && !isPreview)
                     {
                         ps_heart.Play();
                         SoundManager.Instance.PlayFeedSound(currentItem.name);
@@ -1483,8 +1489,8 @@ public class TileController : MonoBehaviour {
         stTransform.GetComponent<SpriteRenderer>().DOFade(0f, 0.1f);
     }
     /// <summary>
-    /// Shoveling an item gives one unit back while it grows, two when it is mature, and none when
-    /// it is dead. Any dropped manure is collected as well.
+    /// Shoveling an item gives one unit back while it grows or waits for manure, two when it is
+    /// mature or producing, and none when it is dead. Any dropped manure is collected as well.
     /// </summary>
     void RemoveCurrentItem()
     {
@@ -1495,12 +1501,12 @@ public class TileController : MonoBehaviour {
                 trans.gameObject.SetActive(false);
             }
         }
-        if (currentItemStage == ItemStage.Growing)
+        if (currentItemStage == ItemStage.Growing || currentItemStage == ItemStage.Waiting)
         {
             ControlManager.Instance.HarvestItem(currentItem.name, 1, transform.position);
             GameManager.Instance.UpdateTileItemNumDic(currentItem.name, -1);
         }
-        else if (currentItemStage == ItemStage.Mature)
+        else if (currentItemStage == ItemStage.Mature || currentItemStage == ItemStage.Producing)
         {
             ControlManager.Instance.HarvestItem(currentItem.name, 1, transform.position);
             ControlManager.Instance.HarvestItem(currentItem.name, 1, transform.position);
@@ -1514,6 +1520,10 @@ public class TileController : MonoBehaviour {
         currentItemStage = ItemStage.Null;
         currentItem = new Item();
         currentItem.isEmpty = true;
+        // A product left on the removed item goes with it, and so does its hunger's handler.
+        isProductReady = false;
+        produceTimer = 0;
+        TutorialController.OnSelectedWheat -= OnWheatSelected;
         // Uses the controller before clearing it. After this, TogglePoo only logs because the
         // controller is null.
         currentItemController.ClearUpAnimations();

@@ -197,8 +197,7 @@ public class TileGenerator : MonoBehaviour
         }
     }
     /// <summary>
-    /// Destroys every tile and rebuilds the 2x2 layout at the current row and col, but does not
-    /// call InitTiles.
+    /// Destroys every tile and rebuilds and initialises the first 2x2 layout, as a new game does.
     /// </summary>
     public void Restart() {
         for (int r = 0; r < row; r++) {
@@ -207,9 +206,11 @@ public class TileGenerator : MonoBehaviour
                 tiles[r, c] = null;
             }
         }
+        row = 2;
+        col = 2;
 
         initFirstLevelTypesAndPos();
-
+        InitTiles(0);
     }
     /// <summary>
     /// Returns neighbours within selectSize, the centre excluded. Ripe crops match ripe crops of

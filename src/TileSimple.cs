@@ -299,6 +299,16 @@ public class TileSimple : MonoBehaviour
                 else if (type == OldTileType.Pool)
                 {
                     type = OldTileType.Ground;
+                    // The walls hidden for water show again, and the water beside it draws its
+                    // side toward the new ground.
+                    foreach (var side in new[] { srFrontLeftSide, srBackRightSide, srBackLeftSide, srFrontRightSide })
+                    {
+                        side.gameObject.SetActive(true);
+                    }
+                    foreach (var i in tileGenerator.IsWaterExpand(row, col))
+                    {
+                        i.SetWaterSides(false);
+                    }
                     SoundManager.Instance.PlayOneShot(SoundManager.Instance.ac_digging_done_rock);
 
                 }
@@ -473,7 +483,7 @@ public class TileSimple : MonoBehaviour
 
         SoundManager.Instance.StopHungryLoop(GetComponent<AudioSource>());
 
-        DOTween.Kill(spCrop, transform);
+        DOTween.Kill(spCrop.transform, false);
         spCrop.transform.localScale = Vector3.one;
         spCrop.color = cDyingColor;
         if (type.ToString().Contains("fish"))
@@ -734,8 +744,8 @@ public class TileSimple : MonoBehaviour
                 tileSprite.DOColor(c, .5f);
                 // The degrade sound only plays for colours other than rich, which means fertility
                 // is 2 or less. That keeps the clip index in PlayFertilizerDegradeSound below the
-                // array length.
-                if (c != cRichTile && type == OldTileType.wheat)
+                // array length. Leaving the poor colour is a rise, so it plays no degrade sound.
+                if (c != cRichTile && tileSprite.color != cPoorTile && type == OldTileType.wheat)
                 {
                     PlayFertilizerDegradeSound();
                 }
@@ -1294,7 +1304,7 @@ public class TileSimple : MonoBehaviour
                     case OldTileState.dead:
                         return ManipulationState.Shovel;
                     case OldTileState.starving:
-                        return ManipulationState.wheat;
+                        return ManipulationState.vegefish;
                     default:
                        return inputManager.manipulationState;
                 }

@@ -82,6 +82,17 @@ namespace Game.Tests
             Do("click Note", "wait 2");
             Assert.Equal(16, Object.FindObjectsOfType<TileSimple>().Length);
             Assert.Equal(1, Count(OldTileType.Pool));
+
+            // Ground dug beside the pond joins it; dug again, it and the pond show all their walls.
+            var pool = Object.FindObjectsOfType<TileSimple>().First(t => t.getType() == OldTileType.Pool);
+            var ground = Object.FindObjectsOfType<TileSimple>().First(t => t.getType() == OldTileType.Ground
+                && System.Math.Abs(t.getRow() - pool.getRow()) + System.Math.Abs(t.getCol() - pool.getCol()) == 1);
+            Do("down BtnClear", $"touch \"{ground.name}\"", "wait 12");
+            Assert.Equal(OldTileType.Pool, ground.getType());
+            Do("down BtnClear", $"touch \"{ground.name}\"", "wait 2");
+            Assert.Equal(OldTileType.Ground, ground.getType());
+            Assert.All(new[] { pool, ground }, t => Assert.All(new[] { "FrontLeft", "BackRight", "BackLeft", "FrontRight" },
+                side => Assert.True(t.transform.Find(side).gameObject.activeSelf)));
         }
 
         [Fact]
@@ -104,6 +115,19 @@ namespace Game.Tests
             Assert.Equal(2, Digits.numFish);
             Assert.Equal("3", Text("BtnGrassSeed/Text"));
             Assert.Equal("Harvest 8 grass.", Text("Note/Paper/Desc"));
+        }
+
+        [Fact]
+        public void ARipeFishLeftToStarveDiesStill()
+        {
+            ToSecondGoal();
+            Do("down BtnFishSeed", $"touch {Tile(OldTileType.Pool)}");
+            var fish = Tile(OldTileType.vegefish);
+            Do("wait 1", "down BtnGrass", $"touch {fish}", $"touch {fish}", $"touch {fish}", "wait 20");
+            Assert.Equal(OldTileState.harvest, Obj(fish.Trim('"')).GetComponent<TileSimple>().getState());
+            Do("wait 40");
+            Assert.Equal(OldTileState.dead, Obj(fish.Trim('"')).GetComponent<TileSimple>().getState());
+            Assert.False(DG.Tweening.DOTween.IsTweening(Obj(fish.Trim('"') + "/Crop").transform));
         }
 
         [Fact]

@@ -56,6 +56,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ShovelGivesAProducingCowBackAndLeavesNoProduct()
+        {
+            OpenLevel(1, 2);
+            Do("wait 3", "down SideSlot(Clone)#2", "touch 0,0,Grass", "down SideSlot(Clone)#1", "touch 0,0,Grass",
+               "wait 3", "touch 0,0,Grass", "wait 3", "touch 0,0,Grass", "wait 3");
+            Assert.True(Active("0,0,Grass/Tile_Item/cow/produce/box/box2"));
+            Do("down ActionPanel/Shovel", "touch 0,0,Grass");
+            Assert.Equal("2", Text("SideSlot(Clone)#2/Num"));
+            // The empty tile takes a seed: no product is left to harvest instead.
+            Do("down SideSlot(Clone)#1", "touch 0,0,Grass");
+            Assert.True(Active("0,0,Grass/Tile_Item/wheat"));
+        }
+
+        [Fact]
         public void BigItemMergesFourGrassTilesAndTheShovelSplitsThem()
         {
             OpenLevel(2, 1);

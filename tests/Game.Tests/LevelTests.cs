@@ -98,6 +98,9 @@ namespace Game.Tests
             Assert.True(Active("0,1,Grass/Tile_Item/chicken/StatusIcons(Clone)/hungry"));
             Do("wait 12");
             Assert.True(Active("0,1,Grass/Tile_Item/chicken/prefabs/die"));
+            // The stage it died in stops bouncing.
+            Assert.False(DG.Tweening.DOTween.IsTweening(Obj("0,1,Grass/Tile_Item/chicken/prefabs/seed").transform));
+            Assert.False(DG.Tweening.DOTween.IsTweening(Obj("0,1,Grass/Tile_Item/chicken/prefabs/grown").transform));
             // The chicken was an order's goal: the level is lost.
             Assert.Equal("No more resources! Level failed!", Text("Question"));
         }
