@@ -218,7 +218,7 @@ public class DigitsManager : MonoBehaviour
 
     private void UpdateSeasonImage()
     {
-        imgCurrentSeason.sprite = SpriteManager.Instance.getSeasonSrite(season);
+        imgCurrentSeason.sprite = SpriteManager.Instance.getSeasonSprite(season);
         imgCurrentSeason.SetNativeSize();
         switch (season) {
             case Season.Spring: SoundManager.Instance.PlayOneShot(SoundManager.Instance.ac_seasonSpring); break;
@@ -228,7 +228,7 @@ public class DigitsManager : MonoBehaviour
         }
         // Wraps after index 3, so there are four seasons and the one after Winter is Spring.
         Season nextSeason = ((int) season + 1 > 3 ? Season.Spring : (Season) ((int) season + 1));
-        imgNextSeason.sprite = SpriteManager.Instance.getSeasonSrite(nextSeason);
+        imgNextSeason.sprite = SpriteManager.Instance.getSeasonSprite(nextSeason);
         imgNextSeason.SetNativeSize();
         Debug.Log(nextSeason.ToString());
     }

@@ -121,7 +121,7 @@ public class GameManager : MonoBehaviour
         taskItemNumDic.Clear();
 
         LevelDataBase.initLevelData(levelPair.y, levelPair.x);
-        if (LevelDataBase.isVaildLevelNo(currentChapter, currentLevel))
+        if (LevelDataBase.isValidLevelNo(currentChapter, currentLevel))
         {
             SceneManager.LoadScene("LEVEL_Combined");
             PauseHandler.GameResume();
@@ -369,7 +369,7 @@ public class GameManager : MonoBehaviour
         State = GameState.During;
         currentLevel += 1;
 
-        if (!LevelDataBase.isVaildLevelNo(currentChapter, currentLevel))
+        if (!LevelDataBase.isValidLevelNo(currentChapter, currentLevel))
         {
             if (currentChapter < LevelDataBase.lastChapter - 1)
             {
@@ -433,7 +433,7 @@ public class GameManager : MonoBehaviour
     }
     IEnumerator LoadScene()
     {
-        if (LevelDataBase.isVaildLevelNo(currentChapter, currentLevel))
+        if (LevelDataBase.isValidLevelNo(currentChapter, currentLevel))
         {
             async = SceneManager.LoadSceneAsync("LEVEL_Combined");
             PauseHandler.GameResume();

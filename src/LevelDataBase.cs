@@ -109,7 +109,7 @@ public class LevelDataBase : MonoBehaviour
     /**
      * 测试正在编辑的章节和关卡名字
      * return 如果关卡名字有错返回false  */
-    public static bool isVaildLevelNo(int chapter, int levelIndex)
+    public static bool isValidLevelNo(int chapter, int levelIndex)
     {
         if(chapter < 0 || chapter >= lastChapter)
         {
@@ -127,15 +127,15 @@ public class LevelDataBase : MonoBehaviour
         return true;
     }
 
-    public static bool isVaildLevelNo(Vector2Int pair)
+    public static bool isValidLevelNo(Vector2Int pair)
     {
-        return isVaildLevelNo(pair.x, pair.y);
+        return isValidLevelNo(pair.x, pair.y);
     }
 
     /** 根据给定的章节和关卡号 查找对应的关卡Id，关卡名支持更新和更改*/
     public static string getLevelID(int chapter,int levelIndex)
     {
-        if (!isVaildLevelNo(chapter, levelIndex))
+        if (!isValidLevelNo(chapter, levelIndex))
         {
             Debug.Log(chapter + " " + levelIndex);
             return "";

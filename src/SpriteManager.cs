@@ -70,7 +70,7 @@ public class SpriteManager : MonoBehaviour {
     /// <summary>
     /// Any season other than Spring, Summer or Autumn falls back to Winter.
     /// </summary>
-    public Sprite getSeasonSrite(Season season) {
+    public Sprite getSeasonSprite(Season season) {
         if (season == Season.Spring) {
             return Spring;
         } else if (season == Season.Summer) {

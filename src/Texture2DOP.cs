@@ -13,7 +13,7 @@ public class Texture2DOP : MonoBehaviour
     string path;
 
     [ContextMenu("InitPicture")]
-    void InitPixture()
+    void InitPicture()
     {
         ComputeTexture(20, 25);
     }
@@ -25,7 +25,7 @@ public class Texture2DOP : MonoBehaviour
         if (!Resources.Load(fileName))
         {
             Debug.Log("can't find tutorialMaskTexture");
-            InitPixture();
+            InitPicture();
         }
         else
         {

@@ -218,8 +218,8 @@ public class TutorialController : MonoBehaviour
         if (t)
         {
             ShowMask(0.7f, 0.3f, t.GetChild(0).transform.position + new Vector3(-10, 60, 0), 1f, false);
-            // Setting the step to -1 makes the increment in Temptest land on step 0 once this
-            // preview mask is hidden.
+            // Setting the step to -1 makes the increment in HideMaskAndNextStep land on step 0 once
+            // this preview mask is hidden.
             tutorialStep = -1;//让下一关提到指定索引的步骤上
             //开启定时导航
             Invoke("HideMaskAndStartTimer", GetWaitTime());
@@ -593,15 +593,15 @@ public class TutorialController : MonoBehaviour
                 imgBg.DOKill();
                 imgBg.DOFade(0, 0.3f);
             }
-            // Every HideMask that actually hides a shown mask schedules Temptest, which advances
-            // the step; TutorialUpdate begins with HideMask, so advancing depends on isShowMask
-            // having been set by the previous ShowMask.
-            Invoke("Temptest", 0.4f);
+            // Every HideMask that actually hides a shown mask schedules HideMaskAndNextStep, which
+            // advances the step; TutorialUpdate begins with HideMask, so advancing depends on
+            // isShowMask having been set by the previous ShowMask.
+            Invoke("HideMaskAndNextStep", 0.4f);
         }
     }
 
 
-    public void Temptest()
+    public void HideMaskAndNextStep()
     {
         MaskTransform.gameObject.SetActive(false);
         NextStep();

@@ -50,10 +50,10 @@ namespace Game.Tests
         public void ValidatesChapterAndLevelNumbers()
         {
             WriteFiles();
-            Assert.True(LevelDataBase.isVaildLevelNo(0, 1));
-            Assert.False(LevelDataBase.isVaildLevelNo(0, 2));
-            Assert.False(LevelDataBase.isVaildLevelNo(1, 0));
-            Assert.False(LevelDataBase.isVaildLevelNo(-1, 0));
+            Assert.True(LevelDataBase.isValidLevelNo(0, 1));
+            Assert.False(LevelDataBase.isValidLevelNo(0, 2));
+            Assert.False(LevelDataBase.isValidLevelNo(1, 0));
+            Assert.False(LevelDataBase.isValidLevelNo(-1, 0));
             Assert.Equal("l2", LevelDataBase.getLevelID(0, 1));
             Assert.Equal("", LevelDataBase.getLevelID(0, 5));
             Assert.Equal("level1", LevelDataBase.GetLevelName(0, 1));
