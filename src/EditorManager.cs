@@ -89,10 +89,6 @@ public class EditorManager : MonoBehaviour {
         grassTile2.transform.Find("Action_Status").gameObject.SetActive(false);
         poolTile.transform.Find("Action_Status").gameObject.SetActive(false);
         rockTile.transform.Find("Action_Status").gameObject.SetActive(false);
-        grassTile.transform.Find("Action_Status").gameObject.SetActive(false);
-        grassTile2.transform.Find("Action_Status").gameObject.SetActive(false);
-        poolTile.transform.Find("Action_Status").gameObject.SetActive(false);
-        rockTile.transform.Find("Action_Status").gameObject.SetActive(false);
         
         tileContainer = GameObject.Find("Map").transform;
         
@@ -100,11 +96,11 @@ public class EditorManager : MonoBehaviour {
 
         // Scales the four corner UI anchors by screen width relative to 606 pixels; for example, a
         // 1212-pixel-wide screen doubles them.
-        float screenRept = Screen.width *1.0f / 606;
-        ru.localScale = screenRept * Vector3.one;
-        rd.localScale = screenRept * Vector3.one;
-        lu.localScale = screenRept * Vector3.one;
-        ld.localScale = screenRept * Vector3.one;
+        float screenRatio = Screen.width *1.0f / 606;
+        ru.localScale = screenRatio * Vector3.one;
+        rd.localScale = screenRatio * Vector3.one;
+        lu.localScale = screenRatio * Vector3.one;
+        ld.localScale = screenRatio * Vector3.one;
     }
 
     /// <summary>
@@ -295,9 +291,9 @@ public class EditorManager : MonoBehaviour {
 
             // Copies i so each button's closure keeps its own client index instead of the loop
             // variable.
-            int temp = i;
-            clientpanels[i].transform.Find("Image").Find("ButtonAdd").GetComponent<Button>().onClick.AddListener(()=> { UpdateClientItem(temp); });
-            clientpanels[i].transform.Find("Image").Find("ButtonDel").GetComponent<Button>().onClick.AddListener(() => { DeleteClientItem(temp); });
+            int clientIndex = i;
+            clientpanels[i].transform.Find("Image").Find("ButtonAdd").GetComponent<Button>().onClick.AddListener(()=> { UpdateClientItem(clientIndex); });
+            clientpanels[i].transform.Find("Image").Find("ButtonDel").GetComponent<Button>().onClick.AddListener(() => { DeleteClientItem(clientIndex); });
         }
     }
 
@@ -310,11 +306,11 @@ public class EditorManager : MonoBehaviour {
         ClientData[] res = new ClientData[clientCount];
         for (int i = 0; i < clientCount; i++)
         {
-            int clientData = clientDataDic[i].Count;
+            int orderCount = clientDataDic[i].Count;
             res[i] = new ClientData();
-            res[i].orders = new Resource[clientData];
+            res[i].orders = new Resource[orderCount];
             String[] dicKeys = clientDataDic[i].Keys.ToArray();
-            for (int j = 0; j < clientData; j++)
+            for (int j = 0; j < orderCount; j++)
             {
                 res[i].orders[j] = new Resource();
                 res[i].orders[j].name = dicKeys[j];
@@ -534,9 +530,9 @@ public class EditorManager : MonoBehaviour {
         durations = LevelDataBase.getDurations();
         input_durations.text = CastArrayToString(durations);
 
-        input_timelimit.GetComponent<InputField>().onEndEdit.AddListener((str)=>{ OnTimelimitChange(str); });
-        input_seasons.GetComponent<InputField>().onEndEdit.AddListener((str) => { OnSeasonsChange(str); });
-        input_durations.GetComponent<InputField>().onEndEdit.AddListener((str) => { OnDurationsChange(str); });
+        input_timelimit.onEndEdit.AddListener((str)=>{ OnTimelimitChange(str); });
+        input_seasons.onEndEdit.AddListener((str) => { OnSeasonsChange(str); });
+        input_durations.onEndEdit.AddListener((str) => { OnDurationsChange(str); });
         input_levelName.onEndEdit.AddListener((str)=>{ OnLevelNameChange(str); });
 
 
@@ -633,12 +629,10 @@ public class EditorManager : MonoBehaviour {
         {
             for (int j = 0; j < colCount; j++)
             {
-                // New cells default to TileType value 1 with pooLevel 1.
-                int tempType = 1;
-                int tempPoo = 1;
+                // New cells default to Grass with pooLevel 1.
                 tArray[rowCount,j] = new TileData();
-                tArray[rowCount, j].type = (TileType)tempType;
-                tArray[rowCount, j].pooLevel = tempPoo;    
+                tArray[rowCount, j].type = TileType.Grass;
+                tArray[rowCount, j].pooLevel = 1;
             }
         }
         tileDatas = tArray;
@@ -664,11 +658,9 @@ public class EditorManager : MonoBehaviour {
         {
             for (int i = 0; i < rowCount; i++)
             {
-                int tempType = 1;
-                int tempPoo = 1;
                 tArray[i, colCount] = new TileData();
-                tArray[i, colCount].type = (TileType)tempType;
-                tArray[i, colCount].pooLevel = tempPoo;
+                tArray[i, colCount].type = TileType.Grass;
+                tArray[i, colCount].pooLevel = 1;
             }
         }
         tileDatas = tArray;
@@ -734,8 +726,6 @@ public class EditorManager : MonoBehaviour {
 
         //获取position
         Vector3 objPos = currentRawTile.transform.position;
-        float lenPos = objPos.x;
-        float widPos = objPos.z;
         //获取位置索引
         int i, j;
         // The name is "row,col,type" from GetName; the part before the last comma is "row,col".
@@ -754,16 +744,16 @@ public class EditorManager : MonoBehaviour {
         }
         // The new tile keeps the old world position and pooLevel, and tileDatas is updated as
         // well, so a save reflects the change without rebuilding the map.
-        RawTile temp = currentRawTile;       
+        RawTile oldTile = currentRawTile;       
         currentRawTile = null;
         tileDatas[i, j] = new TileData();
         tileDatas[i, j].type = type;
-        tileDatas[i, j].pooLevel = temp.pooLevel;
-        Destroy(temp.gameObject);
-        GameObject GameObj = Instantiate(obj,objPos, Quaternion.identity, tileContainer);
-        GameObj.name = GetName(i, j, type);
-        GameObj.AddComponent<RawTile>();
-        currentRawTile = GameObj.GetComponent<RawTile>();
+        tileDatas[i, j].pooLevel = oldTile.pooLevel;
+        Destroy(oldTile.gameObject);
+        GameObject newTile = Instantiate(obj,objPos, Quaternion.identity, tileContainer);
+        newTile.name = GetName(i, j, type);
+        newTile.AddComponent<RawTile>();
+        currentRawTile = newTile.GetComponent<RawTile>();
         currentRawTile.pooLevel = tileDatas[i,j].pooLevel;
         currentRawTile.GetTileType=type;
         // Row and Col are not set on the replacement tile; its indices exist only in its name.
@@ -882,11 +872,9 @@ public class EditorManager : MonoBehaviour {
         // starting resources are saved from resourcelist, which only UpdateRecourse refreshes.
         UpdateClientData();
         string jsonStr = LevelDataBase.LoadFile("levels");
-        Dictionary<string, object> level = new Dictionary<string, object>();
-
         // Reads the whole levels file and replaces only this level's entry, so other levels are
         // kept.
-        level = (Dictionary<string, object>)Json.Deserialize(jsonStr);
+        Dictionary<string, object> level = (Dictionary<string, object>)Json.Deserialize(jsonStr);
         string key = LevelDataBase.getLevelID(GameManager.Instance.levelPair.x, GameManager.Instance.levelPair.y);
         Dictionary<string, object> levelData = new Dictionary<string, object>();
 
@@ -933,13 +921,13 @@ public class EditorManager : MonoBehaviour {
         for(int i = 0; i < allClients.Length; i++)
         {
             Dictionary<string, object> orders = new Dictionary<string, object>();
-            Resource[] temp = allClients[i].orders;
+            Resource[] clientOrders = allClients[i].orders;
             List<object> nameList = new List<object>();
             List<object> numList = new List<object>();
-            for (int j = 0; j < temp.Length; j++)
+            for (int j = 0; j < clientOrders.Length; j++)
             {
-                nameList.Add(temp[j].name);
-                numList.Add(temp[j].num);
+                nameList.Add(clientOrders[j].name);
+                numList.Add(clientOrders[j].num);
             }
             orders.Add("nameList", nameList);
             orders.Add("itemNum", numList);

@@ -285,11 +285,11 @@ public class LevelDataBase : MonoBehaviour
         for (int i = 0; i < clientList.Count; i++)
         {
             Dictionary<string, object> clientDic = (Dictionary<string, object>)clientList[i];
-            List<object> nameJsonString_list = (List<object>)clientDic["nameList"];
-            List<object> itemNumJsonString_list = (List<object>)clientDic["itemNum"];
+            List<object> nameList = (List<object>)clientDic["nameList"];
+            List<object> itemNumList = (List<object>)clientDic["itemNum"];
 
             clientDatas[i] = new ClientData();
-            clientDatas[i].orders = ParseResource(nameJsonString_list, itemNumJsonString_list);
+            clientDatas[i].orders = ParseResource(nameList, itemNumList);
 
         }
         return clientDatas;
@@ -390,7 +390,7 @@ public class LevelDataBase : MonoBehaviour
     public static void UpdateChaptersAndLevels(int levelindex ,int chapter, bool insert)
     {
         //初始化新id 和新的章节数据
-        string ID = generateID();
+        string newId = generateID();
         string oldId = getLevelID(chapter, levelindex);
         ChapterData[] newchapterDataArray = new ChapterData[gameData.chapters.chapterDataArray.Length];
         int n =  insert ? 1: -1;
@@ -407,12 +407,12 @@ public class LevelDataBase : MonoBehaviour
             }
             else if (i == levelindex)
             {
-                newLevelIds[i] = (insert)? gameData.chapters.chapterDataArray[chapter].levelIds[i]: newLevelIds[i] = gameData.chapters.chapterDataArray[chapter].levelIds[i-n];
+                newLevelIds[i] = (insert)? gameData.chapters.chapterDataArray[chapter].levelIds[i]: gameData.chapters.chapterDataArray[chapter].levelIds[i-n];
                 
             }
             else if( i == levelindex+1 && insert)
             {
-                newLevelIds[i] = ID;
+                newLevelIds[i] = newId;
             }
             else
             {
@@ -428,7 +428,6 @@ public class LevelDataBase : MonoBehaviour
                 // Entries are the same objects as before, so the chapter is changed in place
                 // before being stored again.
                 newchapterDataArray[i] = gameData.chapters.chapterDataArray[i];
-                newchapterDataArray[i].name = gameData.chapters.chapterDataArray[i].name;
                 newchapterDataArray[i].levelIds = newLevelIds;
             }
             else
@@ -449,9 +448,9 @@ public class LevelDataBase : MonoBehaviour
         {
             // The new level is a shallow copy of the one at levelindex; nested lists stay shared
             // with it.
-            gameData.levelDic.Add(ID, new Dictionary<string, object>((Dictionary<string, object>)gameData.levelDic[getLevelID(chapter, levelindex)]));
-            Dictionary<string, object> value = (Dictionary<string, object>)gameData.levelDic[ID];//取出field
-            value["levelName"] = "已在" +value["levelName"].ToString()+"之后加一关，请在此处修改本关名称";
+            gameData.levelDic.Add(newId, new Dictionary<string, object>((Dictionary<string, object>)gameData.levelDic[getLevelID(chapter, levelindex)]));
+            Dictionary<string, object> newLevel = (Dictionary<string, object>)gameData.levelDic[newId];//取出field
+            newLevel["levelName"] = "已在" +newLevel["levelName"].ToString()+"之后加一关，请在此处修改本关名称";
             
              
         }
