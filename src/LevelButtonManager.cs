@@ -29,7 +29,7 @@ public class LevelButtonManager : MonoBehaviour
     private const string lastChapterKey = "last selected chapter";
     private const string lastPosKey = "last level select position";
 
-    private UnityEngine.UI.ScrollRect scrollRect;
+    private ScrollRect scrollRect;
 
     private GameObject[] chapterButtons;
     private List<GameObject> levelButtons;
@@ -46,8 +46,7 @@ public class LevelButtonManager : MonoBehaviour
 
         scrollRect = transform.GetComponentInParent<ScrollRect>();
 
-        float lastChapterPosition = 0;
-        lastChapterPosition = LevelDataBase.lastChapter;
+        float lastChapterPosition = LevelDataBase.lastChapter;
 
         // Two extra slots after the chapters hold the clear-data and auto-harvest buttons; slots
         // of empty chapters stay null, so loops over this array check for null.
@@ -184,7 +183,7 @@ public class LevelButtonManager : MonoBehaviour
             // hides the star row.
             int numberStarsAchieved = PlayerPrefs.GetInt(LevelDataBase.getLevelID(j, i), -1);
 
-            m_stars.gameObject.SetActive(numberStarsAchieved >= 0 ? true : false);
+            m_stars.gameObject.SetActive(numberStarsAchieved >= 0);
 
             Image[] stars = m_stars.GetComponentsInChildren<Image>(true);
 
@@ -231,28 +230,28 @@ public class LevelButtonManager : MonoBehaviour
     /// </summary>
     int GetLevelNumberInAllLevelsByChapterAndLevel(int chapter, int level)
     {
-        int temp = 0;
+        int levelNumber = 0;
 
         if (chapter == 0)
         {
-            temp = level;
+            levelNumber = level;
         }
         else if (chapter == 1)
         {
-            temp = 9 + level;
+            levelNumber = 9 + level;
         }
         else if (chapter == 2)
         {
-            temp = 45 + level;
+            levelNumber = 45 + level;
         }
         else if (chapter == 3)
         {
-            temp = 48 + level;
+            levelNumber = 48 + level;
         }
         else
             Debug.Log("Incorrect Input");
 
-        return temp;
+        return levelNumber;
     }
 
     private void OnClickHarvestAuto()
@@ -270,13 +269,13 @@ public class LevelButtonManager : MonoBehaviour
         PlayerPrefs.DeleteAll();
         lastLevelSelected = -2;
 
-        Button[] stars = GetComponentsInChildren<Button>();
+        Button[] buttons = GetComponentsInChildren<Button>();
 
-        for (int i = 0; i < stars.Length; i++)
+        for (int i = 0; i < buttons.Length; i++)
         {
             // Every button under this object, including the clear and auto-harvest buttons, must
             // have a "Stars" child, or Find returns null and this throws.
-            stars[i].transform.Find("Stars").gameObject.SetActive(false);
+            buttons[i].transform.Find("Stars").gameObject.SetActive(false);
         }
     }
 

@@ -60,7 +60,6 @@ public class NoteController : MonoBehaviour, IPointerDownHandler {
         imgMask.DOFade(0.3f, 1);
         t_Note.DOLocalMoveY(this.highPosY, 0.5f).OnComplete(() => {
             isInit = true;
-            return;
         });
         SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_task_scroll_up);
         // Newlines become "\r" before Regex.Unescape, so escaped sequences written in the text,
@@ -75,7 +74,7 @@ public class NoteController : MonoBehaviour, IPointerDownHandler {
         }
 
         if (iNeed < 0) {
-            textNeed.text = textNeed.text = "";
+            textNeed.text = "";
         } else {
             textNeed.text = "/ " + iNeed.ToString();
         }
@@ -123,7 +122,6 @@ public class NoteController : MonoBehaviour, IPointerDownHandler {
         SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_task_scroll_up);
         t_Note.DOLocalMoveY(this.highPosY, 0.5f).OnComplete(() => {
             isInit = true;
-            return;
         });
         textNow.text = "";
         textNeed.text = "";

@@ -99,16 +99,16 @@ public class PopUpWindows : MonoBehaviour
     {
         Debug.Log("show fail window");
         PauseHandler.GamePause();
-        StarNode.gameObject.SetActive(false);
+        StarNode.SetActive(false);
         gameoverNode.SetActive(true);
         // Any other fail condition leaves the previous question text unchanged.
         if (failCondition == FailCondition.TimeOut)
         {
-            txtQuestion.text = $"Time is out! Level failed!";
+            txtQuestion.text = "Time is out! Level failed!";
         }
         else if (failCondition == FailCondition.NoResources)
         {
-            txtQuestion.text = $"No more resources! Level failed!";
+            txtQuestion.text = "No more resources! Level failed!";
         }
         else if (failCondition == FailCondition.TooMuchFailure)
         {

@@ -395,7 +395,7 @@ public class SoundManager : MonoBehaviour {
 
 
     public void PlaySingle(AudioClip clip) {
-		AudioSource ac = efxSources[0];
+		AudioSource source = efxSources[0];
 		// if this has been played recently, do nothing
 		if (inBuffer) {
 			if (clip == sfxInBuffer) {
@@ -414,7 +414,7 @@ public class SoundManager : MonoBehaviour {
 		// play the sound
 		sfxInBuffer = clip;
 		StartCoroutine("SameSoundCooldown");
-		// If no source is idle, the loop leaves ac at the busy source with the largest playback
+		// If no source is idle, the loop leaves source at the busy source with the largest playback
 		// time, and that one is cut off for the new clip. Example: times 0.2, 1.5 and 0.9 seconds
 		// pick the source at 1.5. Each StartCoroutine here launches its own cooldown, so an older
 		// one can clear inBuffer early.
@@ -428,13 +428,13 @@ public class SoundManager : MonoBehaviour {
 
 				return;
 			}
-			else if(efxSources[i].time > ac.time){
-				ac = efxSources[i];
+			else if(efxSources[i].time > source.time){
+				source = efxSources[i];
 			}
 		}
-		ac.Stop();
-		ac.clip = clip;
-		ac.Play();
+		source.Stop();
+		source.clip = clip;
+		source.Play();
 	}
 
 	public void PlayOneShot(AudioClip clip) {

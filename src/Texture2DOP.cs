@@ -43,7 +43,6 @@ public class Texture2DOP : MonoBehaviour
     {
         path = Path.Combine(Application.dataPath, "Resources");
         path = Path.Combine(path, "tutorialMaskTexture.png");
-        texture = new Texture2D(GetComponent<RawImage>().texture.width, GetComponent<RawImage>().texture.height, TextureFormat.RGBA32, false);
         // Pixels are written into the RawImage's own texture, which must be a readable Texture2D.
         texture = GetComponent<RawImage>().texture as Texture2D;
         newColor = new Color(0.5f, 0.5f, 0.5f, 0);

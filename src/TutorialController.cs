@@ -244,7 +244,7 @@ public class TutorialController : MonoBehaviour
             Debug.Log("Tutorial: key is empty at step:" + tutorialStep);
             return;
         }
-        //articular process
+        //particular process
         if (step.type == UIElementsType.MaskImage && step.key == "0")
         {
             MaskTransform.gameObject.SetActive(false);
@@ -380,8 +380,7 @@ public class TutorialController : MonoBehaviour
     bool SwipeRight(bool isTouchBegan, int row, int col, string[] substr)
     {
         string coordinate = row + "," + col;
-        string debugStr = $"check tile:{coordinate} isBegan:{isTouchBegan} index of touched tile:{Array.IndexOf(substr, coordinate)} counter: {tileSelectCounter}";
-        Debug.Log(debugStr);
+        Debug.Log($"check tile:{coordinate} isBegan:{isTouchBegan} index of touched tile:{Array.IndexOf(substr, coordinate)} counter: {tileSelectCounter}");
         // In strict mode a touch counts only if it hits the tile at the current counter index, and
         // only the first tile may arrive with isTouchBegan true; any other touch resets progress
         // to zero.

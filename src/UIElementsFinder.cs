@@ -26,28 +26,28 @@ public class UIElementsFinder : MonoBehaviour
     {
         // A square screen counts as portrait. Negative types get null here and resolve through the
         // key instead.
-        Transform UIPanel = Screen.width > Screen.height? GetLandScapeUITransform(type):GetPortraitUITransform(type);
+        Transform uiPanel = Screen.width > Screen.height? GetLandScapeUITransform(type):GetPortraitUITransform(type);
         // A "wait:" prefix is dropped, e.g. "wait:2" becomes "2".
-        if (key.Contains("wait:"))
+        if (key.Contains(TutorialController.waitKey))
         {
            Debug.Log("key identifiered, split from wait" + key);
-            key =key.Substring("wait:".Length);
+            key =key.Substring(TutorialController.waitKey.Length);
         }
         switch (type)
         {
             case UIElementsType.SeedPanel:
-            Debug.Log(UIPanel.GetComponent<SidePanelController>().GetSlotTransform(key));
-                return UIPanel.GetComponent<SidePanelController>().GetSlotTransform(key);
+            Debug.Log(uiPanel.GetComponent<SidePanelController>().GetSlotTransform(key));
+                return uiPanel.GetComponent<SidePanelController>().GetSlotTransform(key);
             case UIElementsType.TaskPanel:
-                return UIPanel.GetComponent<TaskPanelController>().GetClientNode(key);
+                return uiPanel.GetComponent<TaskPanelController>().GetClientNode(key);
             case UIElementsType.MaskImage:
-                return UIPanel;
+                return uiPanel;
             case UIElementsType.ActionPanel:
-                return UIPanel.GetComponent<ActionPanelController>().GetActonSlot(key);
+                return uiPanel.GetComponent<ActionPanelController>().GetActonSlot(key);
             case UIElementsType.Map:
                 return MapManager.GetTileTransform(key);
             case UIElementsType.HandImage:
-                return UIPanel;
+                return uiPanel;
             case UIElementsType.TileType:
                 // TileType and ItemStage keys have two ':'-separated parts; only the first, the
                 // tile key, is used.
@@ -55,7 +55,7 @@ public class UIElementsFinder : MonoBehaviour
             case UIElementsType.ItemStage:
                 return ParseActionKey(key);
             case UIElementsType.AccelerateBar:
-                return UIPanel;
+                return uiPanel;
 
         }
        Debug.Log("Find Nothing");

@@ -17,14 +17,14 @@ public class WorldToCanvas : MonoBehaviour
 
         // Viewport runs 0 to 1. Example: width 1080, pivot 0.5, viewport x 0.25 gives 270 - 540 =
         // -270.
-        Vector2 temp = Camera.main.WorldToViewportPoint(position);
+        Vector2 canvasPosition = Camera.main.WorldToViewportPoint(position);
 
-        temp.x *= t_canvas.sizeDelta.x;
-        temp.y *= t_canvas.sizeDelta.y;
+        canvasPosition.x *= t_canvas.sizeDelta.x;
+        canvasPosition.y *= t_canvas.sizeDelta.y;
 
-        temp.x -= t_canvas.sizeDelta.x * t_canvas.pivot.x;
-        temp.y -= t_canvas.sizeDelta.y * t_canvas.pivot.y;
+        canvasPosition.x -= t_canvas.sizeDelta.x * t_canvas.pivot.x;
+        canvasPosition.y -= t_canvas.sizeDelta.y * t_canvas.pivot.y;
 
-        return temp;
+        return canvasPosition;
     }
 }
