@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Toggles the game between normal and double time scale and broadcasts each change to listeners of
-/// OnAccelarateStateChange.
+/// OnAccelerateStateChange.
 /// </summary>
 public class AcceleratorButtonController : MonoBehaviour
 {
@@ -12,8 +12,8 @@ public class AcceleratorButtonController : MonoBehaviour
     private Sprite disabledSprite;
     private Transform particle;
 
-    public delegate void AccelarateStateChange(bool isSpeedUp);
-    public static event AccelarateStateChange OnAccelarateStateChange;
+    public delegate void AccelerateStateChange(bool isSpeedUp);
+    public static event AccelerateStateChange OnAccelerateStateChange;
 
     private void Start()
     {
@@ -36,9 +36,9 @@ public class AcceleratorButtonController : MonoBehaviour
         particle.gameObject.SetActive(isTwiceSpeed);
         Time.timeScale = isTwiceSpeed ? 2 : 1;
         UpdateDisplay();
-        if (OnAccelarateStateChange != null)
+        if (OnAccelerateStateChange != null)
         {
-            OnAccelarateStateChange(isTwiceSpeed);
+            OnAccelerateStateChange(isTwiceSpeed);
         }
     }
 

@@ -25,7 +25,7 @@ public class ActionPanelController : MonoBehaviour, IPointerEnterHandler, IPoint
         }
     }
 
-    public Transform GetActonSlot(string actionName)
+    public Transform GetActionSlot(string actionName)
     {
         return transform.Find(actionName);
     }

@@ -130,12 +130,12 @@ public class ClientSlotController : MonoBehaviour, IPointerClickHandler
             // From() types the name in from empty text.
             aniSequence.Append(textName.DOText("", duration).From());
         }
-        InitSingleDemendSlot(aniSequence, duration);
+        InitSingleDemandSlot(aniSequence, duration);
         aniSequence.Play();
 
     }
 
-    void InitSingleDemendSlot(Sequence sequence, float duration)
+    void InitSingleDemandSlot(Sequence sequence, float duration)
     {
         for (int i = 0; i < singleDemandSlots.Length; i++)
         {

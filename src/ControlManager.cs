@@ -180,9 +180,9 @@ public class ControlManager : MonoBehaviour
         {
             transform.position = Input.GetTouch(0).position;
 
-            int finderID = Input.GetTouch(0).fingerId;
+            int fingerId = Input.GetTouch(0).fingerId;
             // Touches over UI neither act on tiles nor end the current stroke.
-            if (EventSystem.current.IsPointerOverGameObject(finderID))
+            if (EventSystem.current.IsPointerOverGameObject(fingerId))
             {
                 Debug.Log("touch ui");
                 return;
@@ -283,7 +283,7 @@ public class ControlManager : MonoBehaviour
             // taken on the hidden tile, but it is kept as the last tile so the release resets the touch.
             if (!tileController.gameObject.activeInHierarchy) { lastTileController = tileController; return; }
             // With multi-select, seed drags on empty tiles only preview. They are applied by
-            // ExecutrePreviewTiles or undone on release.
+            // ExecutePreviewTiles or undone on release.
             if (singleSelectDisabled && actionOfBegan == GameAction.Seed && tileController.isEmpty)
             {
                 Debug.Log("preview " + tileController.name);
@@ -311,9 +311,9 @@ public class ControlManager : MonoBehaviour
     /// Applies queued previews as ordinary non-first touches, then empties the queue so they cannot
     /// run twice.
     /// </summary>
-    public void ExecutrePreviewTiles()
+    public void ExecutePreviewTiles()
     {
-        Debug.Log("ExecutrePreviewTiles" + previewTileControllers.Count);
+        Debug.Log("ExecutePreviewTiles" + previewTileControllers.Count);
         foreach (var tileController in previewTileControllers)
         {
             if (tileController != null)

@@ -39,7 +39,7 @@ public class IndicateController : MonoBehaviour
     {
         // With seasons unavailable the whole panel is hidden; the handler stays subscribed, but
         // StartCoroutine on an inactive object would fail if the event fired.
-        if(WeatherManager.Instance.isSeasonAvaliable())
+        if(WeatherManager.Instance.isSeasonAvailable())
         {
             _indicateDic.Clear();
             gameObject.SetActive(true);

@@ -705,7 +705,7 @@ public class InputManager : MonoBehaviour
                             txtActionIndicator.text = "Collect manure";
                             spCurser.sprite = spriteManager.hand_icon;
                             // The Manure state passed here leaves the per-tile share at -1 because
-                            // the tile holds manure, so ChooseManipualtion collects with
+                            // the tile holds manure, so ChooseManipulation collects with
                             // OnAddManure rather than spreading.
                             OnManipulateMultiTiles(tileSimple, isClick, ManipulationState.Manure);
                         }
@@ -871,13 +871,13 @@ public class InputManager : MonoBehaviour
             {
                  // The centre tile is handled first and the neighbours after it, using the same
                  // share that was worked out from the stock before any was spent.
-                 ChooseManipualtion(tileSimple, state, _numSharedPerTile);
+                 ChooseManipulation(tileSimple, state, _numSharedPerTile);
 
                 if (tiles.Length != 0)
                 {
                     foreach (TileSimple item in tiles)
                     {
-                        ChooseManipualtion(item, state, _numSharedPerTile);
+                        ChooseManipulation(item, state, _numSharedPerTile);
                     }
                 }
             }
@@ -892,7 +892,7 @@ public class InputManager : MonoBehaviour
             }
             if(isClick)
             {
-                ChooseManipualtion(tileSimple, state, _numSharedPerTile);
+                ChooseManipulation(tileSimple, state, _numSharedPerTile);
             }
         }
     }
@@ -901,7 +901,7 @@ public class InputManager : MonoBehaviour
     /// A negative num means collect the tile's manure; zero or more means spread that amount on it.
     /// Harvest starts a coroutine on this component, so it stops if this object is disabled.
     /// </summary>
-    void ChooseManipualtion(TileSimple tileSimple, ManipulationState state, float num)
+    void ChooseManipulation(TileSimple tileSimple, ManipulationState state, float num)
     {
         switch (state)
         {

@@ -338,7 +338,7 @@ public class SideSlotController : MonoBehaviour, IPointerDownHandler, IPointerEn
 
     // sprite related function 
 
-    private void OnSeansonChangeSetBgSprite(int curSeason)
+    private void OnSeasonChangeSetBgSprite(int curSeason)
     {
         //if this item is not in seed type
         //ignores all season, background no need to change
@@ -386,7 +386,7 @@ public class SideSlotController : MonoBehaviour, IPointerDownHandler, IPointerEn
             iconBg.sprite = normalSprite;
             return;
         }
-        OnSeansonChangeSetBgSprite(curSeason);
+        OnSeasonChangeSetBgSprite(curSeason);
     }
 
 }

@@ -89,7 +89,7 @@ public class TutorialController : MonoBehaviour
         ClientSlotController.OnReadyToDeliverToClient -= OnReadyToDeliverToClient;
         ClientSlotController.OnDeliveredToClient -= OnDeliveredToClient;
         ShovelManager.EndingShovel -= OnShovelEnd;
-        AcceleratorButtonController.OnAccelarateStateChange -= OnAccelerateClicked;
+        AcceleratorButtonController.OnAccelerateStateChange -= OnAccelerateClicked;
         // Stops pending step, timer and mask invokes so they do not run on a destroyed object.
         CancelInvoke();
     }
@@ -335,7 +335,7 @@ public class TutorialController : MonoBehaviour
                 TileController.OnTileStateChange += OnTileItemStageChanged;
                 return;
             case UIElementsType.AccelerateBar:
-                AcceleratorButtonController.OnAccelarateStateChange += OnAccelerateClicked;
+                AcceleratorButtonController.OnAccelerateStateChange += OnAccelerateClicked;
                 break;
             default:
                 break;
@@ -350,7 +350,7 @@ public class TutorialController : MonoBehaviour
         //only open 1
         if (currentKey.Contains("1") == IsTwiceSpeed)
         {
-            AcceleratorButtonController.OnAccelarateStateChange -= OnAccelerateClicked;
+            AcceleratorButtonController.OnAccelerateStateChange -= OnAccelerateClicked;
             NextStep();
         }
     }
@@ -428,7 +428,7 @@ public class TutorialController : MonoBehaviour
             {
                 tileSelectCounter = 0;
                 ControlManager.Instance.singleSelectDisabled = false;
-                ControlManager.Instance.ExecutrePreviewTiles();
+                ControlManager.Instance.ExecutePreviewTiles();
                 ControlManager.OnTileSelected -= OnTileSelect;
                 // The hand loop lasts 0.3 fade-in, 0.4 per tile and 0.3 tail, so waiting this
                 // minus time already elapsed lets the current pass finish; with 3 tiles 1.8s after

@@ -43,7 +43,7 @@ public class UIElementsFinder : MonoBehaviour
             case UIElementsType.MaskImage:
                 return uiPanel;
             case UIElementsType.ActionPanel:
-                return uiPanel.GetComponent<ActionPanelController>().GetActonSlot(key);
+                return uiPanel.GetComponent<ActionPanelController>().GetActionSlot(key);
             case UIElementsType.Map:
                 return MapManager.GetTileTransform(key);
             case UIElementsType.HandImage:

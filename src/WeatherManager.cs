@@ -72,7 +72,7 @@ public class WeatherManager : MonoBehaviour
         return seasons.Length == 0 ? 0 : (int)(instance.seasons[0]);
     }
 
-    public bool isSeasonAvaliable()
+    public bool isSeasonAvailable()
     {
         if (seasons == null)
         {
