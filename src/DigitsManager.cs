@@ -203,10 +203,10 @@ public class DigitsManager : MonoBehaviour
         // Shows the first goal. This pauses the game until the note is closed.
         initNextGoalWithNote();
 
-        txtGrass.text = Mathf.RoundToInt(this.numGrass).ToString();
-        txtFish.text = Mathf.RoundToInt(this.numFish).ToString();
-        txtPig.text = Mathf.RoundToInt(this.numPig).ToString();
-        this.txtManure.text = Mathf.RoundToInt(this.numManure).ToString();
+        txtGrass.text = this.numGrass.ToString();
+        txtFish.text = this.numFish.ToString();
+        txtPig.text = this.numPig.ToString();
+        this.txtManure.text = this.numManure.ToString();
 
         season = Season.Spring;
         seasonTimer = 1.0f;
@@ -619,7 +619,7 @@ public class DigitsManager : MonoBehaviour
                         // The index is the share of the goal reached times the clip count. For
                         // example, with goal 10, 4 clips and num 5 it is 2. Once num reaches
                         // goal.num the index is out of range and no clip plays.
-                        int index = Mathf.FloorToInt((float) num / (float) goal.num * SoundManager.Instance.ac_progress_clips.Length);
+                        int index = Mathf.FloorToInt((float) num / goal.num * SoundManager.Instance.ac_progress_clips.Length);
                         if (index < SoundManager.Instance.ac_progress_clips.Length) {
                             SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_progress_clips[index]);
                         }
@@ -879,7 +879,7 @@ public class DigitsManager : MonoBehaviour
 
         // The animation starts from the count before the manure is added, so it must run before
         // the addition.
-        StartCoroutine(PlayHarvest(Mathf.RoundToInt(this.numManure), Mathf.RoundToInt(tileSimple.Manure), txtManure, startPos, endPos, sprite));
+        StartCoroutine(PlayHarvest(this.numManure, tileSimple.Manure, txtManure, startPos, endPos, sprite));
         numManure += tileSimple.Manure;
         // The tile's manure is cleared after it has been moved to the stock, so it is not
         // collected twice.

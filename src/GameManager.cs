@@ -312,11 +312,11 @@ public class GameManager : MonoBehaviour
                         {
                             if (otherFood.Key != task.Key)
                             {
-                                var itemName2 = otherFood.Key;//Check other options than just eating eggs
-                                if (System.Array.IndexOf(ItemBase.getItemInfo(task.Key).eatItems, itemName2) > -1 && CheckItemNum(itemName2) > 0)
+                                var otherFoodName = otherFood.Key;//Check other options than just eating eggs
+                                if (System.Array.IndexOf(ItemBase.getItemInfo(task.Key).eatItems, otherFoodName) > -1 && CheckItemNum(otherFoodName) > 0)
                                 {
                                     haveOtherFood = true;
-                                    Debug.Log("Although have no " + itemName + "," + task.Key + " have other food:" + itemName2);
+                                    Debug.Log("Although have no " + itemName + "," + task.Key + " have other food:" + otherFoodName);
                                 }
                             }
                         }

@@ -355,7 +355,7 @@ public class InputManager : MonoBehaviour
                         // when it returns false the cursor is greyed and nothing is placed.
                         if (!digitsManager.add(_state.ToString(), true))
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             sNodification = "You have no more grass.";
                         }
                         else
@@ -370,7 +370,7 @@ public class InputManager : MonoBehaviour
                     }
                     else
                     {
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                         if (tileSimple.getType() == OldTileType.Stone)
                         {
                             sNodification = "Grass can't grow on stone.";
@@ -393,18 +393,18 @@ public class InputManager : MonoBehaviour
                     {
                         if (!digitsManager.add(_state.ToString(), true))
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             sNodification = "You have no more grass.";
                         }
                         else
                         {
                             if (tileSimple.getType() == OldTileType.vegefish)
                             {
-                                txtActionIndicator.text = $"Feed fish";
+                                txtActionIndicator.text = "Feed fish";
                             }
                             else if (tileSimple.getType() == OldTileType.meatfish)
                             {
-                                txtActionIndicator.text = $"Feed fish";
+                                txtActionIndicator.text = "Feed fish";
                             }
                             if (isClick)
                             {
@@ -414,7 +414,7 @@ public class InputManager : MonoBehaviour
                     }
                     else
                     {
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                         if (tileSimple.getType() == OldTileType.pig)
                         {
                             sNodification = "Pigs don't eat grass.";
@@ -427,12 +427,12 @@ public class InputManager : MonoBehaviour
                     {
                         if (!digitsManager.add(_state.ToString(), true))
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             sNodification = "You have no more hyacinth.";
                         }
                         else
                         {
-                            txtActionIndicator.text = $"Place hyacinth";
+                            txtActionIndicator.text = "Place hyacinth";
                             spShadeIndication.sprite = spCurser.sprite;
                             if (isClick)
                             {
@@ -442,7 +442,7 @@ public class InputManager : MonoBehaviour
                     }
                     else
                     {
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                         if (tileSimple.getType() == OldTileType.Stone)
                         {
                             sNodification = "Hyacinth can't grow on stone.";
@@ -463,18 +463,18 @@ public class InputManager : MonoBehaviour
                     {
                         if (!digitsManager.add(_state.ToString(), true))
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             sNodification = "You have no more hyacinth.";
                         }
                         else
                         {
                             if(tileSimple.getType() == OldTileType.vegefish)
                             {
-                                txtActionIndicator.text = $"Feed fish";
+                                txtActionIndicator.text = "Feed fish";
                             }
                             else if(tileSimple.getType() == OldTileType.meatfish)
                             {
-                                txtActionIndicator.text = $"Feed fish";
+                                txtActionIndicator.text = "Feed fish";
                             }
                             if (isClick)
                             {
@@ -484,7 +484,7 @@ public class InputManager : MonoBehaviour
                     }
                     else
                     {
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                         if (tileSimple.getType() == OldTileType.pig)
                         {
                             sNodification = "Pigs don't eat hyacinth.";
@@ -497,12 +497,12 @@ public class InputManager : MonoBehaviour
                     {
                         if (!digitsManager.add(_state.ToString(), true))
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             sNodification = "You have no more herbivorous fish.";
                         }
                         else
                         {
-                            txtActionIndicator.text = $"Place herbivorous fish";
+                            txtActionIndicator.text = "Place herbivorous fish";
                             spShadeIndication.sprite = spriteManager.fish_init;
                             if (isClick)
                             {
@@ -511,7 +511,7 @@ public class InputManager : MonoBehaviour
                         }
                     }else
                     {
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                         if (tileSimple.getType() == OldTileType.Ground || tileSimple.getType() == OldTileType.Stone)
                         {
                             sNodification = "Fishes can't be placed here.";
@@ -531,14 +531,14 @@ public class InputManager : MonoBehaviour
                     {
                         if (!digitsManager.add(_state.ToString(), true))
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             sNodification = "You have no more herbivorous fish.";
                         }
                         else
                         {
                             if (tileSimple.getType() == OldTileType.Pool)
                             {
-                                txtActionIndicator.text = $"Place herbivorous fish";
+                                txtActionIndicator.text = "Place herbivorous fish";
                                 spShadeIndication.sprite = spriteManager.fish_init;
                             }
                             if (isClick)
@@ -550,7 +550,7 @@ public class InputManager : MonoBehaviour
                     else
                     {
                         
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                         
                     }
                     break;
@@ -560,7 +560,7 @@ public class InputManager : MonoBehaviour
                     {
                         if (!digitsManager.add(_state.ToString(), true))
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             sNodification = "You have no more herbivorous fish.";
                         }
                         else
@@ -574,7 +574,7 @@ public class InputManager : MonoBehaviour
                     }
                     else
                     {
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                         if (tileSimple.getType() == OldTileType.Ground || tileSimple.getType() == OldTileType.Stone)
                         {
                             sNodification = "Fishes can't be placed here.";
@@ -591,7 +591,7 @@ public class InputManager : MonoBehaviour
                     {
                         if (!digitsManager.add(_state.ToString(), true))
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             sNodification = "You have no more herbivorous fish.";
                         }
                         else
@@ -605,7 +605,7 @@ public class InputManager : MonoBehaviour
                     else
                     {
                         
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                     }
                     break;
                 case ManipulationState.pigSeed:
@@ -615,15 +615,15 @@ public class InputManager : MonoBehaviour
 
                         if (!digitsManager.add(_state.ToString(), true))
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             sNodification = "You have no more pig.";
                         }
                         else
                         {
-                            txtActionIndicator.text = $"Place pig";
+                            txtActionIndicator.text = "Place pig";
                             // The counter shows 1 instead of the pig stock because each placement
                             // uses one pig.
-                            txtNumUsed.text = (1).ToString();
+                            txtNumUsed.text = "1";
                             spShadeIndication.sprite = spCurser.sprite;
                             if (isClick)
                             {
@@ -633,7 +633,7 @@ public class InputManager : MonoBehaviour
                     }
                     else
                     {
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                         if (tileSimple.getType() == OldTileType.Pool)
                         {
                             sNodification = "Pigs can't be placed here.";
@@ -654,7 +654,7 @@ public class InputManager : MonoBehaviour
                     // frame.
                     if (tileSimple.getState() == OldTileState.digging)
                     {
-                        spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                        spCurser.color = Color.grey;
                         sNodification = "Tile can't be fertilized while digging.";
                         return;
                     }else
@@ -663,7 +663,7 @@ public class InputManager : MonoBehaviour
                         // already has manure gets no indicator and no action here.
                         if (tileSimple.Manure <= 0)
                         {
-                            txtActionIndicator.text = $"Fertilize";
+                            txtActionIndicator.text = "Fertilize";
 
                             txtNumUsed.text = digitsManager.numManure.ToString();
                             if (tileSimple.getType() == OldTileType.wheat 
@@ -681,14 +681,14 @@ public class InputManager : MonoBehaviour
                                 }
                                 else
                                 {
-                                    spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                                    spCurser.color = Color.grey;
                                     sNodification = "You don't have enough manure to fertilize.";
                                 }
                                 
                             }
                             else
                             {
-                                spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                                spCurser.color = Color.grey;
                                 sNodification = "Manure can't fertilize this.";
                             }
                         }
@@ -711,7 +711,7 @@ public class InputManager : MonoBehaviour
                         }
                         else
                         {
-                            spCurser.GetComponent<SpriteRenderer>().color = Color.grey;
+                            spCurser.color = Color.grey;
                             if(tileSimple.getType() != OldTileType.Ground 
                                 && tileSimple.getType() != OldTileType.Pool 
                                 && tileSimple.getType() != OldTileType.Stone)
@@ -738,7 +738,7 @@ public class InputManager : MonoBehaviour
                         // Tiles that fail DiggingCheck get a grey cursor and no action.
                         if (!tileSimple.DiggingCheck())
                         {
-                            txtActionIndicator.text = $"Dig";
+                            txtActionIndicator.text = "Dig";
                             if (digitsManager.ilevel == 1)
                             {
                                 sNodification = "To expand a pond, use shovel aside a pond.";
@@ -974,7 +974,7 @@ public class InputManager : MonoBehaviour
     public void updateHarvestArea()
     {
         // The area spans 3 while not digging and 1 while digging.
-        _selectSize = isDigging == true ? 1 : 3;
+        _selectSize = isDigging ? 1 : 3;
     }
 
     public Sprite CurserSprite(ManipulationState state, OldTileType _type = OldTileType.Ground)

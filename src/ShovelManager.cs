@@ -12,7 +12,7 @@ public class ShovelManager : MonoBehaviour
     public delegate void ResumeShovel();
 
     /// <summary>
-    /// Matches the default of OnBeginShovel's time parameter.
+    /// The seconds a dig takes, the default of OnBeginShovel's time parameter.
     /// </summary>
     public const float DIG_TIME = 11f;
 
@@ -39,7 +39,7 @@ public class ShovelManager : MonoBehaviour
 
     float loadingTime;//how many seconds will this last
     TileController diggingTile;
-    public void OnBeginShovel(TileController currentTile, float time = 11)
+    public void OnBeginShovel(TileController currentTile, float time = DIG_TIME)
     {
         if (BeginningShovel != null)
             BeginningShovel();

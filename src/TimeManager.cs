@@ -19,8 +19,8 @@ public class TimeManager : MonoBehaviour
 
     Slider slider;
 
-    int month = 0+1;
-    int year = 0+1;
+    int month = 1;
+    int year = 1;
     public static float num_of_day_per_second_in_game = 10.0f;
     public Text txtDate;
 

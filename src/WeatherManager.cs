@@ -78,7 +78,7 @@ public class WeatherManager : MonoBehaviour
         {
             seasons = LevelDataBase.getSeasons();
         }
-        return seasons.Length > 1 ? true : false;
+        return seasons.Length > 1;
     }
 
     void Awake()
@@ -166,13 +166,13 @@ public class WeatherManager : MonoBehaviour
 
         do
         {
-            float season = durations[index];
+            float seasonLeft = durations[index];
 
-            while (((timeStage + season) >= (clockIndex + 1) * timePart) && clockIndex < 3)
+            while (((timeStage + seasonLeft) >= (clockIndex + 1) * timePart) && clockIndex < 3)
             {
                 float left = ((clockIndex + 1) * timePart) - timeStage;
                 timeStage += left;
-                season -= left;
+                seasonLeft -= left;
                 clockSeason.Add(new SeasonDisplay(seasons[index], 1));
 
                 seasonDisplay[clockIndex] = clockSeason.ToArray();
@@ -180,14 +180,14 @@ public class WeatherManager : MonoBehaviour
 
                 clockIndex++;
             }
-            if (season == 0)
+            if (seasonLeft == 0)
             {
                 index++;
                 index %= seasons.Length;
             }
             else
             {
-                timeStage += season;
+                timeStage += seasonLeft;
                 float ratio = (timeStage - clockIndex * timePart) / timePart;
                 clockSeason.Add(new SeasonDisplay(seasons[index], ratio));
                 index++;
@@ -247,8 +247,7 @@ public class WeatherManager : MonoBehaviour
             return;
         }
 
-        int temp = (currentIndex + 1) % seasons.Length;
-        nextIndex = temp;
+        nextIndex = (currentIndex + 1) % seasons.Length;
 
         if (seasonTimer > durations[currentIndex])//change to Next seaon
         {
@@ -258,8 +257,7 @@ public class WeatherManager : MonoBehaviour
             seasonTimer -= durations[currentIndex];
             currentIndex++;
             currentIndex %= seasons.Length;
-            temp = (currentIndex + 1) % seasons.Length;
-            nextIndex = temp;
+            nextIndex = (currentIndex + 1) % seasons.Length;
 
             Debug.Log("current season: " + currentIndex);
 
@@ -276,12 +274,12 @@ public class WeatherManager : MonoBehaviour
             Debug.Log("WeatherManager: next season is " + CastIntSeasonToString(currentIndex));
             if (OnSeasonPreChange != null)
             {
-                Debug.Log("send out the event " + CastIntSeasonToString(temp));
-                OnSeasonPreChange((int)(seasons[temp]));
+                Debug.Log("send out the event " + CastIntSeasonToString(nextIndex));
+                OnSeasonPreChange((int)(seasons[nextIndex]));
             }
         }
 
-        SetBgColorMaterialDataToShader(durations[currentIndex], (int)(seasons[currentIndex]), (int)(seasons[temp]));
+        SetBgColorMaterialDataToShader(durations[currentIndex], (int)(seasons[currentIndex]), (int)(seasons[nextIndex]));
 
     }
 
