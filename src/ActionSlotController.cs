@@ -156,8 +156,8 @@ public class ActionSlotController : MonoBehaviour,
     {
         if (actionName == GameAction.Poo)
         {
-            int temp = pooNum + num;
-            if (temp == 0)
+            int newPooNum = pooNum + num;
+            if (newPooNum == 0)
             {
                 actionDisabled = true;
                 iconBg.sprite = disableSprite;
@@ -169,7 +169,7 @@ public class ActionSlotController : MonoBehaviour,
                 iconBg.sprite = normalSprite;
                 iconImage.sprite = icon;
             }
-            pooNum = temp;
+            pooNum = newPooNum;
             pooNumText.text = pooNum.ToString();
 
         }

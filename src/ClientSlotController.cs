@@ -99,7 +99,7 @@ public class ClientSlotController : MonoBehaviour, IPointerClickHandler
         imgProfile.sprite = profiles[profileIndex];
 
         float clientWidth = taskPanelController.clientPanelWidth;
-        float demandSlotHeight = 50f;
+        float demandSlotHeight = TaskPanelController.singleDemandHeight;
         // The card height is 50 per order plus 80; for example, 3 orders give 230.
         this.GetComponent<RectTransform>().sizeDelta = new Vector2(clientWidth, demandSlotHeight * demandNum + 80);
         imgLargeBg.GetComponent<RectTransform>().sizeDelta = new Vector2(clientWidth, 0);
@@ -141,7 +141,7 @@ public class ClientSlotController : MonoBehaviour, IPointerClickHandler
         {
             GameObject newSingleDemand = Instantiate(preDemandSlot, imgBg.transform);
             singleDemandSlots[i] = newSingleDemand.GetComponent<SingleDemandSlotController>();
-            singleDemandSlots[i].initDemandSlot(i, client.orders[i].name, client.orders[i].num, this, taskPanelController.clientPanelWidth, 50, sequence, duration);
+            singleDemandSlots[i].initDemandSlot(i, client.orders[i].name, client.orders[i].num, this, taskPanelController.clientPanelWidth, TaskPanelController.singleDemandHeight, sequence, duration);
         }
     }
 

@@ -57,8 +57,6 @@ public class ItemDragHandler : MonoBehaviour, IDragHandler, IEndDragHandler, IPo
     void resetButton() {
         print ("reset button");
         if (currentState != ManipulationState.None) {
-            // The pos computed here is never read; the move below uses originalPos directly.
-            RectTransformUtility.ScreenPointToLocalPointInRectangle (myCanvas.transform as RectTransform, originalPos, myCanvas.worldCamera, out Vector2 pos);
             // originalPos is a local position taken in Start, so the button returns with
             // DOLocalMove, not a world move.
             transform.DOLocalMove (originalPos, 0.1f).SetEase(Ease.InBack);

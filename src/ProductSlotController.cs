@@ -53,12 +53,12 @@ public class ProductSlotController : MonoBehaviour
         if (itemName == _itemName) {
             // Parses the label back to an int; any non-numeric text set elsewhere would throw
             // here.
-            int tmp = int.Parse(iconNumText.text);
-            tmp += _adjustAmount;
-            iconNumText.text = tmp.ToString();
+            int newNum = int.Parse(iconNumText.text);
+            newNum += _adjustAmount;
+            iconNumText.text = newNum.ToString();
             // Pushes the new total to GameManager after the label changes, so both always hold the
             // same number.
-            GameManager.Instance.UpdateItemNumDic(itemName, tmp, false);
+            GameManager.Instance.UpdateItemNumDic(itemName, newNum, false);
 
             // Inactive objects skip the animation because tweens on hidden slots would not be
             // seen.

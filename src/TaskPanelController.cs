@@ -83,7 +83,7 @@ public class TaskPanelController : MonoBehaviour
         numTask = allClients.Length;
         
         //初始化要确认显示几个
-        showNext = Mathf.Min(TaskPanelController.maxNumOfShowing, numTask);
+        showNext = Mathf.Min(maxNumOfShowing, numTask);
         // showNext is the first hidden order, e.g. 5 orders give 3 and 2 orders give 2.
         clientsTransforms = new Transform[numTask];
         // About 2.5 seconds of intro split over all orders, e.g. 5 orders get 0.5 seconds each.
