@@ -42,22 +42,22 @@ public class TileGenerator : MonoBehaviour
     /// and wheat when asked for Ground. Tiles being dug are skipped, and any other type gives 0.
     /// </summary>
     public static int GetNumTile(OldTileType tileType) {
-        int cn = 0;
+        int count = 0;
         foreach (var tile in tiles) {
             OldTileType type = tile.GetComponent<TileSimple>().getType();
             if (tile.GetComponent<TileSimple>().getState() != OldTileState.digging) {
                 if (tileType == OldTileType.Pool) {
                     if (type == OldTileType.vegefish|| type == OldTileType.Pool || type == OldTileType.waterflower || type == OldTileType.meatfish) {
-                        cn++;
+                        count++;
                     }
                 } else if (tileType == OldTileType.Ground) {
                     if (type == OldTileType.wheat || type == OldTileType.Ground ) {
-                        cn++;
+                        count++;
                     }
                 }
             }
         }
-        return cn;
+        return count;
     }
 
     public void StartGame() {
@@ -128,8 +128,6 @@ public class TileGenerator : MonoBehaviour
                     }
                 }
             }
-            tilesTypes = null;
-            tiles = null;
             tilesTypes = tempTilesType;
             tiles = tempTiles;
             InitTiles(level);

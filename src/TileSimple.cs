@@ -19,7 +19,7 @@ public class TileSimple : MonoBehaviour
     float growScale, hungerScale, feedScale;
 
     float timeForDigging, timeDigged;
-    float fertilizerCosumeSpeed = .2f;
+    float fertilizerConsumeSpeed = .2f;
     [SerializeField] private float fertilizerOfSoil = 3;
 
     float growingSpeed;
@@ -279,13 +279,13 @@ public class TileSimple : MonoBehaviour
                 {
                     // Ground only turns into Pool when IsWaterExpand returns neighbours. Those
                     // neighbours redraw their side walls to join the new water.
-                    var wles = tileGenerator.IsWaterExpand(row, col);
-                    if (wles.Count > 0)
+                    var waterSides = tileGenerator.IsWaterExpand(row, col);
+                    if (waterSides.Count > 0)
                     {
                         type = OldTileType.Pool;
-                        foreach (var i in wles)
+                        foreach (var waterTile in waterSides)
                         {
-                            i.SetWaterSides(false);
+                            waterTile.SetWaterSides(false);
                         }
                     }
 
@@ -305,9 +305,9 @@ public class TileSimple : MonoBehaviour
                     {
                         side.gameObject.SetActive(true);
                     }
-                    foreach (var i in tileGenerator.IsWaterExpand(row, col))
+                    foreach (var waterTile in tileGenerator.IsWaterExpand(row, col))
                     {
-                        i.SetWaterSides(false);
+                        waterTile.SetWaterSides(false);
                     }
                     SoundManager.Instance.PlayOneShot(SoundManager.Instance.ac_digging_done_rock);
 
@@ -536,7 +536,7 @@ public class TileSimple : MonoBehaviour
         else
         {
             growScale = feedScale;
-            SpriteManager i = SpriteManager.Instance;
+            SpriteManager spriteManager = SpriteManager.Instance;
             // The 0.999 threshold allows for float drift when feedScale has been clamped to
             // exactly 1.
             if (growScale >= 0.999f)
@@ -545,27 +545,27 @@ public class TileSimple : MonoBehaviour
                 spCrop.transform.DOScale(new Vector3(1.2f, 1.2f, 1.2f), .5f).SetLoops(-1, LoopType.Yoyo);
                 if (type == OldTileType.vegefish)
                 {
-                    spCrop.sprite = i.fish_mature;
+                    spCrop.sprite = spriteManager.fish_mature;
                     SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_harvest_fish);
                 }
                 else if (type == OldTileType.meatfish)
                 {
-                    spCrop.sprite = i.redFish_mature;
+                    spCrop.sprite = spriteManager.redFish_mature;
                     SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_harvest_fish);
                 }
                 else if (type == OldTileType.pig)
                 {
-                    spCrop.sprite = i.pig_mature;
+                    spCrop.sprite = spriteManager.pig_mature;
                     SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_harvest_pig);
                 }
                 else if (type == OldTileType.wheat)
                 {
-                    spCrop.sprite = i.grass_mature;
+                    spCrop.sprite = spriteManager.grass_mature;
                     SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_harvest_grass);
                 }
                 else if (type == OldTileType.waterflower)
                 {
-                    spCrop.sprite = i.waterGrass_mature;
+                    spCrop.sprite = spriteManager.waterGrass_mature;
                     SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_harvest_hyacinth);
                 }
 
@@ -580,15 +580,15 @@ public class TileSimple : MonoBehaviour
                 state = OldTileState.starving;
                 if (type == OldTileType.vegefish)
                 {
-                    spStarvingIndication.sprite = i.grass_init;
+                    spStarvingIndication.sprite = spriteManager.grass_init;
                 }
                 else if (type == OldTileType.meatfish)
                 {
-                    spStarvingIndication.sprite = i.fish_init;
+                    spStarvingIndication.sprite = spriteManager.fish_init;
                 }
                 else if (type == OldTileType.pig)
                 {
-                    spStarvingIndication.sprite = i.redFish_init;
+                    spStarvingIndication.sprite = spriteManager.redFish_init;
                 }
                 else
                 {
@@ -627,7 +627,6 @@ public class TileSimple : MonoBehaviour
     public void GenerateManure()
     {
         numManure++;
-        Vector3 t_position = new Vector3();
         Transform t = tileSprite.transform;
         Bounds spriteBounds = tileSprite.bounds;
         Bounds spManureBounds = preManure.GetComponent<SpriteRenderer>().bounds;
@@ -636,7 +635,7 @@ public class TileSimple : MonoBehaviour
         Vector3 topLeftBounds = new Vector3(spriteBounds.min.x + spManureBounds.extents.x, spriteBounds.center.y - spManureBounds.extents.y, t.position.z);
         Vector3 bottomBounds = new Vector3(spriteBounds.center.x + spManureBounds.extents.x, spriteBounds.min.y + spManureBounds.extents.y, t.position.z);
 
-        t_position = getRandomPointInTriangle(topRightBounds, topLeftBounds, bottomBounds);
+        Vector3 t_position = getRandomPointInTriangle(topRightBounds, topLeftBounds, bottomBounds);
         var newManure = Instantiate(preManure, t_position, Quaternion.identity, manureNode);
         newManure.GetComponent<SpriteRenderer> ().sortingOrder = spCrop.sortingOrder + 1;
     }
@@ -648,8 +647,6 @@ public class TileSimple : MonoBehaviour
     /// </summary>
     private Vector3 getRandomPointInTriangle(Vector3 A,Vector3 B,Vector3 C)
     {
-        Vector3 result = new Vector3();
-        
         float r1 = UnityEngine.Random.value;
         float r2 = UnityEngine.Random.value;
 
@@ -664,8 +661,7 @@ public class TileSimple : MonoBehaviour
         float x = (r1 * A.x) + (r2 * B.x) + (r3 * C.x);
         float y = (r1 * A.y) + (r2 * B.y) + (r3 * C.y);
 
-        result = new Vector3(x, y, A.z);
-        return result;
+        return new Vector3(x, y, A.z);
     }
     public float FertilizerOfSoil
     {
@@ -683,7 +679,7 @@ public class TileSimple : MonoBehaviour
     {
         int i = (iCarnFishAround + iHerbFishAround + iPigAround)*2;
         // For example, one pig nearby gives i = 2 and weight 0.05 × 0.75 = 0.0375. With
-        // fertilizerCosumeSpeed 0.2, a crop loses 0.0075 per second.
+        // fertilizerConsumeSpeed 0.2, a crop loses 0.0075 per second.
         float dangerWeight = .05f * (1-(float)i /8);
         if (dangerWeight < 0)
         {
@@ -693,7 +689,7 @@ public class TileSimple : MonoBehaviour
         // Bare ground recovers at half the rate a crop would drain it, and never goes past 3.
         if (type == OldTileType.Ground)
         {
-            fertilizerOfSoil += Time.deltaTime * fertilizerCosumeSpeed * dangerWeight * .5f;
+            fertilizerOfSoil += Time.deltaTime * fertilizerConsumeSpeed * dangerWeight * .5f;
             if (fertilizerOfSoil > 3f)
             {
                 fertilizerOfSoil = 3;
@@ -701,7 +697,7 @@ public class TileSimple : MonoBehaviour
         }
         else
         {
-            fertilizerOfSoil -= Time.deltaTime * fertilizerCosumeSpeed * dangerWeight;
+            fertilizerOfSoil -= Time.deltaTime * fertilizerConsumeSpeed * dangerWeight;
 
             // Emptied soil puts the crop into needManure, which is the only wheat state that runs
             // the starve timer.
@@ -783,7 +779,7 @@ public class TileSimple : MonoBehaviour
     /// Refused above 2, the rich band. Adding 1.01 always lifts the soil at least one band. For
     /// example, exactly 1 becomes 2.01 (rich), and 2 becomes 3.01, clamped to 3.
     /// </summary>
-    public bool TS_Fertilize( float numFerlize)
+    public bool TS_Fertilize( float numFertilizer)
     {
         if (FertilizerOfSoil > 2f)
         {
@@ -868,7 +864,7 @@ public class TileSimple : MonoBehaviour
         }
     }
 
-    public void OnInputMaure()
+    public void OnInputManure()
     {
         switch (type)
         {
@@ -889,22 +885,22 @@ public class TileSimple : MonoBehaviour
         float feedValue = inputManager.digitsManager.Feed(food, type);
         if (feedValue > 0)
         {
-            AudioClip sc = null;
+            AudioClip feedClip = null;
                 if (type == OldTileType.vegefish)
                 {
-                sc = SoundManager.Instance.ac_feed_herb_fish;
+                feedClip = SoundManager.Instance.ac_feed_herb_fish;
                 }
                 else if (type == OldTileType.meatfish)
                 {
-                sc = SoundManager.Instance.ac_feed_carn_fish;
+                feedClip = SoundManager.Instance.ac_feed_carn_fish;
                 }
                 else if (type == OldTileType.pig)
                 {
-                sc = SoundManager.Instance.ac_feed_pig;
+                feedClip = SoundManager.Instance.ac_feed_pig;
                 }
-            if (sc != null)
+            if (feedClip != null)
             {
-                SoundManager.Instance.PlaySingle(sc);
+                SoundManager.Instance.PlaySingle(feedClip);
             }
 
             // A ripe animal only has its hunger cleared, because feeding cannot push growth
@@ -1053,32 +1049,32 @@ public class TileSimple : MonoBehaviour
         // For example, harvestTime 10 gives 0.1 per second. Fish then starve at 0.04 per second,
         // pigs and hyacinths at 0.1, and wheat at the fertility rate of 0.2.
         this.growingSpeed = 1f / harvestTime;
-        SpriteManager i = SpriteManager.Instance;
+        SpriteManager spriteManager = SpriteManager.Instance;
 
         switch (type)
         {
             case OldTileType.wheat:
-                spCrop.sprite = i.grass_init;
+                spCrop.sprite = spriteManager.grass_init;
                 SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_new_grass);
-                dyingSpeed = fertilizerCosumeSpeed;
+                dyingSpeed = fertilizerConsumeSpeed;
                 break;
             case OldTileType.waterflower:
-                spCrop.sprite = i.waterGrass_init;
+                spCrop.sprite = spriteManager.waterGrass_init;
                 SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_new_hyacinth);
                 dyingSpeed = growingSpeed;
                 break;
             case OldTileType.pig:
-                spCrop.sprite = i.pig_init;
+                spCrop.sprite = spriteManager.pig_init;
                 SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_new_pig);
                 dyingSpeed = growingSpeed;
                 break;
             case OldTileType.vegefish:
-                spCrop.sprite = i.fish_init;
+                spCrop.sprite = spriteManager.fish_init;
                 SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_new_herb_fish);
                 dyingSpeed = growingSpeed / 2.5f;
                 break;
             case OldTileType.meatfish:
-                spCrop.sprite = i.redFish_init;
+                spCrop.sprite = spriteManager.redFish_init;
                 SoundManager.Instance.PlaySingle(SoundManager.Instance.ac_new_carn_fish);
                 dyingSpeed = growingSpeed / 2.5f;
                 break;
@@ -1101,8 +1097,8 @@ public class TileSimple : MonoBehaviour
 
         if (type == OldTileType.Ground)
         {
-            List<TileSimple> wle = tileGenerator.IsWaterExpand(row, col);
-            if (wle.Count > 0)
+            List<TileSimple> waterSides = tileGenerator.IsWaterExpand(row, col);
+            if (waterSides.Count > 0)
             {
                 return true;
             }
