@@ -52,7 +52,7 @@ public class Item
 
     public static Item DeepCopy(Item item) {
         
-        Item item1 = new Item()
+        return new Item()
         {
             isEmpty = item.isEmpty,
             name = item.name,
@@ -81,7 +81,6 @@ public class Item
             unit = item.unit,
             popFrequence = item.popFrequence
         };
-        return item1;
 
     }
 }
@@ -89,7 +88,7 @@ public class Item
 public class ItemBase : MonoBehaviour
 {
     /**
-     * \param filename ï¼štext file name under resources floader , don't need file parttern
+     * \param filename ：text file name under resources floader , don't need file parttern
      * \return : Object of the itemBase
      */
     public static Item getItemInfo(string fileName)

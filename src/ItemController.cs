@@ -135,7 +135,7 @@ public class ItemController : MonoBehaviour
             if (currentPlayingItem)
             {
                 currentPlayingItem.DOPause();
-                currentPlayingItem.transform.localScale= Vector3.one;
+                currentPlayingItem.localScale= Vector3.one;
             }
         }
         
@@ -322,15 +322,15 @@ public class ItemController : MonoBehaviour
         {
             boxList.gameObject.SetActive(true);
 
-            int children = boxList.childCount;
-            if (boxList.childCount > 0)
+            int boxCount = boxList.childCount;
+            if (boxCount > 0)
             {
-                for (int i = 0; i < children; i++)
+                for (int i = 0; i < boxCount; i++)
                 {
                     Transform childTransform = boxList.GetChild(i);
                     // Box i shows once ratio reaches (i + 1) / count. With 4 boxes, a ratio of 0.5
                     // shows boxes 0 and 1. Only ratio >= 1 fills all of them.
-                    bool enabled = ratio >= (float) (i + 1) / children;
+                    bool enabled = ratio >= (float) (i + 1) / boxCount;
                     //显示的数量，对应的箱子才显示
                     childTransform.gameObject.SetActive(enabled);
 
@@ -442,10 +442,10 @@ public class ItemController : MonoBehaviour
             // never flash.
             if (r == null) return;
 
-            Color32 cO = new Color32(255, 100, 100, 100);
+            Color32 flashColor = new Color32(255, 100, 100, 100);
             // Accessing renderer.material creates a material instance for each renderer, so the
             // flash only affects this item.
-            r.material.DOColor(cO, 0.25f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear);
+            r.material.DOColor(flashColor, 0.25f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear);
         }
     }
 
@@ -461,11 +461,11 @@ public class ItemController : MonoBehaviour
             MeshRenderer r = tf.GetComponentInChildren<MeshRenderer>();
             if (r == null) return;
 
-            Color32 cO = new Color32(255, 255, 255, 255);
+            Color32 white = new Color32(255, 255, 255, 255);
             // The flash loops forever, so it has to be killed before the color is restored to
             // white.
             r.material.DOKill();
-            r.material.color = cO;
+            r.material.color = white;
         }
     }
 

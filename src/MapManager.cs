@@ -20,10 +20,10 @@ public class MapManager : MonoBehaviour
     const int DEFAULT_WATER = 5;
     const int DEFAULT_STONE = 6;
 
-    public int customRow = 5;
-    public int customCol = 5;
-    public int iWater = 5;
-    public int iStone = 6;
+    public int customRow = DEFAULT_ROW;
+    public int customCol = DEFAULT_COL;
+    public int iWater = DEFAULT_WATER;
+    public int iStone = DEFAULT_STONE;
 
     // Start is called before the first frame update
     void Start()
@@ -243,7 +243,7 @@ public class MapManager : MonoBehaviour
         //deep copy data
         Vector3 position = Vector3.zero;
         float pooLevel = 0;
-        string n = "";
+        string giantName = "";
         int minR = int.MaxValue, minC = int.MaxValue;
         foreach (var item in currentTiles)
         {
@@ -254,13 +254,13 @@ public class MapManager : MonoBehaviour
             minC = Mathf.Min(minC, c);
             // The giant tile's name encodes every merged cell as "r,c" joined by ';', for example
             // "2,3;3,3;2,4;3,4"; ReplaceGiantTileBack parses it back.
-            n += r + "," + c + ";";
+            giantName += r + "," + c + ";";
             pooLevel += item.PooLevel;
             item.enabled = false;
             item.gameObject.SetActive(false);
         }
 
-        n = n.TrimEnd(';');
+        giantName = giantName.TrimEnd(';');
 
         // Averaging the positions centers the giant tile over the block, and its poo level is the
         // mean of the parts.
@@ -287,7 +287,7 @@ public class MapManager : MonoBehaviour
 
         GameObject tile = Instantiate(prefab, tileContainer);
         tile.transform.position = position;
-        tile.name = n;
+        tile.name = giantName;
         TileController newTileController = tile.GetComponent<TileController>();
         // The giant tile takes the smallest row and column of the block as its own coordinates.
         newTileController.initTile(minR, minC, pooLevel);
@@ -337,7 +337,7 @@ public class MapManager : MonoBehaviour
         }
         else
         {
-            TileController neighbourTile = MapManager.tileArray[thisRow, thisCol];
+            TileController neighbourTile = tileArray[thisRow, thisCol];
 
             // A disabled controller marks a tile already merged into a giant tile, so it cannot
             // join a second merge.

@@ -25,7 +25,7 @@ public class Tile
 public class TileBase : MonoBehaviour
 {
     /**
-     * @param filename ï¼štext file name under resources floader , don't need file parttern
+     * @param filename ：text file name under resources floader , don't need file parttern
      * @return : Object of the itemBase
      */
     public static Tile getTileInfo(string fileName)

@@ -9,12 +9,12 @@ using UnityEngine.EventSystems;
 /// feed, fertilize, harvest and dig actions.
 /// </summary>
 public class TileController : MonoBehaviour {
-    float[] plantGrowRatio = new float[] { 1f, 1f, 1.5f, 1f };
-    float[] fertilizerConsumingRatio = new float[] { 1f, 1f, 3f, 1f };
-    float[] starveSpeedSeasonRatio = new float[] { 1f, 1f, 1f, 1f };
-    float[] initialFeedValueSeasonRatio = new float[] { 1f, 1f, 1f, 1f };
-    float[] eatSeasonRaio = new float[] { 1f, 0.6f,0.75f,0.75f };
-    float[] pooSeasonRaio = new float[] { 1f, 1.5f, 1f, 1f };
+    float[] plantGrowRatio = new float[] { PLANT_GROW_RATIO_SPRING, PLANT_GROW_RATIO_SUMMER, PLANT_GROW_RATIO_AUTUMN, PLANT_GROW_RATIO_WINTER };
+    float[] fertilizerConsumingRatio = new float[] { PLANT_CONSUME_FERTILIZER_RATIO_SPRING, PLANT_CONSUME_FERTILIZER_RATIO_SUMMER, PLANT_CONSUME_FERTILIZER_RATIO_AUTUMN, PLANT_CONSUME_FERTILIZER_RATIO_WINTER };
+    float[] starveSpeedSeasonRatio = new float[] { ANIMAL_STARVE_SPEED_SPRING, ANIMAL_STARVE_SPEED_SUMMER, ANIMAL_STARVE_SPEED_AUTUMN, ANIMAL_STARVE_SPEED_WINTER };
+    float[] initialFeedValueSeasonRatio = new float[] { ANIMAL_INITIAL_RATIO_SPRING, ANIMAL_INITIAL_RATIO_SUMMER, ANIMAL_INITIAL_RATIO_AUTUMN, ANIMAL_INITIAL_RATIO_WINTER };
+    float[] eatSeasonRatio = new float[] { ANIMAL_EAT_RATIO_SPRING, ANIMAL_EAT_RATIO_SUMMER, ANIMAL_EAT_RATIO_AUTUMN, ANIMAL_EAT_RATIO_WINTER };
+    float[] pooSeasonRatio = new float[] { ANIMAL_POO_RATIO_SPRING, ANIMAL_POO_RATIO_SUMMER, ANIMAL_POO_RATIO_AUTUMN, ANIMAL_POO_RATIO_WINTER };
     /// <summary>
     /// Raised with the item just planted or raised on this tile.
     /// </summary>
@@ -117,7 +117,7 @@ public class TileController : MonoBehaviour {
     const float PLANT_GROW_RATIO_WINTER = 1f;
 
     const float PLANT_CONSUME_FERTILIZER_RATIO_SPRING = 1f;
-    const float PLANT_CONSUME_FERTILIZER_RATIO_SUMMMER = 1f;
+    const float PLANT_CONSUME_FERTILIZER_RATIO_SUMMER = 1f;
     const float PLANT_CONSUME_FERTILIZER_RATIO_AUTUMN = 3;// 2 / 0.6667 autumn use more & snow use more as well
     const float PLANT_CONSUME_FERTILIZER_RATIO_WINTER = 1f;
     #endregion
@@ -135,17 +135,17 @@ public class TileController : MonoBehaviour {
     const float ANIMAL_INITIAL_RATIO_SPRING = 1f;
     const float ANIMAL_INITIAL_RATIO_SUMMER = 1f;
     const float ANIMAL_INITIAL_RATIO_AUTUMN = 1f;
-    const float ANIMAL_INITIAL_RATIO__WINTER = 1f;
+    const float ANIMAL_INITIAL_RATIO_WINTER = 1f;
 
     const float ANIMAL_EAT_RATIO_SPRING = 1f;
     const float ANIMAL_EAT_RATIO_SUMMER = 0.6f;
     const float ANIMAL_EAT_RATIO_AUTUMN = 0.75f;
-    const float ANIMAL_EAT_RATIO__WINTER = 0.75f;
+    const float ANIMAL_EAT_RATIO_WINTER = 0.75f;
 
     const float ANIMAL_POO_RATIO_SPRING = 1f;
     const float ANIMAL_POO_RATIO_SUMMER = 1.5f;
     const float ANIMAL_POO_RATIO_AUTUMN = 1f;
-    const float ANIMAL_POO_RATIO__WINTER = 1f;
+    const float ANIMAL_POO_RATIO_WINTER = 1f;
     #endregion
 
     int currentSeason;
@@ -265,25 +265,25 @@ public class TileController : MonoBehaviour {
             float ratio = PLANT_GROW_RATIO_SPRING;
             // growthBuff is indexed by season number, so it must have an entry for every season
             // value.
-            var GROWTH_BUFF = currentItem.growthBuff[currentSeason];
+            var growthBuff = currentItem.growthBuff[currentSeason];
             switch (currentTileStatus)
             {
                 case TileStatus.Normal:
-                    ratio = GROW_RATIO_GREEN * GROWTH_BUFF;
+                    ratio = GROW_RATIO_GREEN * growthBuff;
                     break;
                 case TileStatus.LowManure:
-                    ratio = GROW_RATIO_YELLOW * GROWTH_BUFF;
+                    ratio = GROW_RATIO_YELLOW * growthBuff;
                     break;
                 default:
-                    ratio = GROW_RATIO_GREY * GROWTH_BUFF;
+                    ratio = GROW_RATIO_GREY * growthBuff;
                     break;
             }
             growRatio = ratio;
         }
         else if (System.Array.IndexOf(currentItem.itemCategory, ItemCategory.Animal.ToString()) > -1)
         {
-            var GROWTH_BUFF = currentItem.growthBuff[currentSeason];
-            growRatio = GROWTH_BUFF;
+            var growthBuff = currentItem.growthBuff[currentSeason];
+            growRatio = growthBuff;
         }
     }
     /// <summary>
@@ -328,10 +328,10 @@ public class TileController : MonoBehaviour {
         itemTransforms = this.transform.Find("Tile_Item");
         for (int i = 0; i < prefabs.Length; i++)
         {
-            GameObject iteminstance = Instantiate(prefabs[i], itemTransforms);
+            GameObject itemInstance = Instantiate(prefabs[i], itemTransforms);
             // Strips the 7-character "(Clone)" suffix Unity appends. Child names must then equal
             // item names, because UpdateTile and RemoveCurrentItem find the item's child by name.
-            iteminstance.name = iteminstance.name.Remove(iteminstance.name.Length-7);
+            itemInstance.name = itemInstance.name.Remove(itemInstance.name.Length-7);
         }
         //Juice Effects
         ps_heart = Instantiate(preHeartVfx, this.transform).GetComponentInChildren<ParticleSystem>();
@@ -1327,8 +1327,7 @@ public class TileController : MonoBehaviour {
                     }
                     else
                     {
-                        int amount = 1;
-                        ControlManager.Instance.HarvestItem(currentItem.name, amount, transform.position);
+                        ControlManager.Instance.HarvestItem(currentItem.name, 1, transform.position);
                     }
                 }
                 if (currentItemStage == ItemStage.Mature)
@@ -1362,7 +1361,7 @@ public class TileController : MonoBehaviour {
     void ShovelChangeTileType()
     {
         isShoveling = true;
-        ShovelManager.Instance.OnBeginShovel(this, 11);
+        ShovelManager.Instance.OnBeginShovel(this, ShovelManager.DIG_TIME);
         if (statuTransforms == null)
         {
             Debug.LogError("reassign action status");
