@@ -96,17 +96,17 @@ public class SingleDemandSlotController : MonoBehaviour
             // same amount negated.
             GameManager.Instance.UpdateTaskItemNumDic(itemName, itemNum);
             imgIcon.sprite = ItemBase.getItemIcon(itemName);
-            RectTransform rtsTasklist = imgIcon.transform.GetComponent<RectTransform>();
-            rtsTasklist.sizeDelta = new Vector2(width, height);
+            RectTransform iconRect = imgIcon.transform.GetComponent<RectTransform>();
+            iconRect.sizeDelta = new Vector2(width, height);
             textNum.text = GameManager.Instance.GetItemNumByName(_name).ToString() + " / " + itemNum.ToString();
             isAchieved = false;
             clientSlot = _clientSlotController;
 
             float curDuration = time / 4.0f;
-            if (rtsTasklist != null)
+            if (iconRect != null)
             {
                 // From() makes the icon grow from scale 0 to its current scale.
-                aniSequence.Append(rtsTasklist.transform.DOScale(0f, curDuration).From());
+                aniSequence.Append(iconRect.transform.DOScale(0f, curDuration).From());
             }
 
             if (imgIcon != null)
